@@ -1,0 +1,14 @@
+/// <summary>
+/// Values follow declaration order, so reordering changes serialized values.
+/// </summary>
+public enum ChipType {
+	SpellCard,
+	Trigger,
+	Modifier,
+
+	/// <summary>
+	/// Indicates that a chip's stats are always applied, even when it's not triggered.
+	/// </summary>
+	Global
+	
+}

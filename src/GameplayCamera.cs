@@ -1,0 +1,26 @@
+using UnityEngine;
+
+/// <summary>
+/// Follows the player only horizontally, and only once the player leaves a band of ±_deadzoneX
+/// around the camera.
+/// </summary>
+public class GameplayCamera : MonoBehaviour
+{
+    [SerializeField] private float _deadzoneX = 3f;
+
+    private void LateUpdate() {
+        var position = LevelManager.Current.PlayerPosition;
+
+        if (position.x < transform.position.x - _deadzoneX) {
+            var cameraPosition = transform.position;
+            // Camera is placed so the player sits exactly on the deadzone edge, e.g. player x 10
+            // with deadzone 3 moving left gives camera x 13.
+            cameraPosition.x = position.x + _deadzoneX;
+            transform.position = cameraPosition;
+        } else if (position.x > transform.position.x + _deadzoneX) {
+            var cameraPosition = transform.position;
+            cameraPosition.x = position.x - _deadzoneX;
+            transform.position = cameraPosition;
+        }
+    }
+}
