@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.Animations;
 
 /// <summary>
 /// Enlarges the bookmark for the shown weekday and mirrors those before it to the negative X side.

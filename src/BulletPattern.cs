@@ -60,7 +60,7 @@ public class BulletPattern
         // The && binds tighter than ||, so the first-wave condition applies only to its own aiming
         // mode.
         if (_template.Aiming == BulletPatternTemplate.BulletPatternAiming.RandomFirstWaveOnly && _wave == 1 ||
-            _template.Aiming == BulletPatternTemplate.BulletPatternAiming.Random)
+            _template.Aiming == BulletPatternTemplate.BulletPatternAiming.RandomAngleEachWave)
         {
             _direction = UnityEngine.Random.insideUnitCircle.normalized;
         }
@@ -91,7 +91,7 @@ public class BulletPattern
             // change the template.
             _pulseCurrent = new BulletPatternPulse(_template.Pulse);
         }
-        else if(_template.PulseLogic == BulletPatternTemplate.BulletPatternPulseLogic.Addition)
+        else if(_template.PulseLogic == BulletPatternTemplate.BulletPatternPulseLogic.Add)
         {
             _pulseCurrent += _template.PulseMod;
         }

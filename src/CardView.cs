@@ -215,7 +215,7 @@ public class CardView
             .SetUpdate(true);
     }
 
-    public void LockInCardAndAnimate(float duration, System.Action callback)
+    public void LockInCardAndAnimate(float duration, System.Action callback = null)
     {
         // A locked card is no longer a shop item, so later failed drops or returns treat it as a
         // board card.

@@ -5,6 +5,7 @@ public enum ChipType {
 	SpellCard,
 	Trigger,
 	Modifier,
+	Catalyst,
 
 	/// <summary>
 	/// Indicates that a chip's stats are always applied, even when it's not triggered.

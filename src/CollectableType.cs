@@ -4,5 +4,6 @@
 public enum CollectableType {
     XP,
     Gold,
-	Book
+	Book,
+	Nothing
 }

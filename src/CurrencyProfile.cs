@@ -8,7 +8,7 @@ public class CurrencyProfile
 
 	public Action<int> OnValueChanged;
 
-	private int _max;
+	[SerializeField] private int _max;
 
 	public CurrencyProfile(int startingValue, int maximumValue)
 	{

@@ -98,6 +98,7 @@ public class EndingScreen : MonoBehaviour
         _canvasGroup.DOFade(0.0f, 0.25f);
 
         _statsGraph = Instantiate(_statisticsGraphPrefab, new Vector3(0, 1000.0f), Quaternion.identity);
+        _graphImage.texture = _statsGraph.RenderTexture;
 
         // Maximum damage divided by 15 and rounded, e.g. 4500 shows "300".
         _maximumDamage.text = Mathf.RoundToInt(stateProfile.MaximumDamage / 15.0f).ToString("N0");

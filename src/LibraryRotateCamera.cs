@@ -1,5 +1,4 @@
 using UnityEngine;
-using SelreliaLibrary.Core.Inputs;
 
 public class LibraryRotateCamera : MonoBehaviour
 {

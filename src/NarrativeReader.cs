@@ -1,6 +1,5 @@
 using System;
 using DG.Tweening;
-using Game;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Debug = UnityEngine.Debug;
-using SelreliaLibrary.Core.Services;
 
 public abstract class PlayerAbility : MonoBehaviour
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
-using SelreliaLibrary.Core.Services;
 using DG.Tweening;
 
 public class PlayerAbilityArea : PlayerAbility
@@ -69,7 +68,7 @@ public class PlayerAbilityArea : PlayerAbility
 
     public override bool PlayerInput()
     {
-        if (ChipTemplate.ChipType != ChipType.Offensive)
+        if (ChipTemplate.ChipType != ChipType.Trigger)
         {
             return false;
         }

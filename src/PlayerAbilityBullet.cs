@@ -259,7 +259,7 @@ public class PlayerAbilityBullet : PlayerAbility
     private Vector2 GetBulletDirection(Vector2 origin)
     {
         bool useFallback = false;
-        if (_targetting == PlayerAttackTargetting.DirectFacing)
+        if (_targetting == PlayerAttackTargetting.FacingDirection)
         {
             return PlayerController.FacingDirection;
         }

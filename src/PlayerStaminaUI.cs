@@ -68,7 +68,7 @@ public class PlayerStaminaUI : MonoBehaviour
 
     private void OnAbilityReady(ChipTemplate chipTemplate)
     {
-        if (chipTemplate.ChipType == ChipTemplate.TYPE.ACTIVE)
+        if (chipTemplate.ChipType == ChipType.Trigger)
         {
             // The ready colour is applied after this short delay in Update rather than at once, so
             // the bar turns ready a few frames later.
@@ -79,7 +79,7 @@ public class PlayerStaminaUI : MonoBehaviour
 
     private void OnAbilityActivate(ChipTemplate chipTemplate)
     {
-        if (chipTemplate.ChipType == ChipTemplate.TYPE.ACTIVE)
+        if (chipTemplate.ChipType == ChipType.Trigger)
         {
             // Clearing the delay stops a pending ready flag from flipping back to true after the
             // ability was used.

@@ -194,7 +194,7 @@ public class UpgradeHexGrid : MonoBehaviour
             return true;
         }
 
-        if (installedTemplate.ChipType == ChipType.Base && StatsInCommon(installedTemplate, draggedTemplate))
+        if (installedTemplate.ChipType == ChipType.SpellCard && StatsInCommon(installedTemplate, draggedTemplate))
         {
             if (draggedTemplate.ChipType == ChipType.Trigger || draggedTemplate.ChipType == ChipType.Modifier)
             {
@@ -214,7 +214,7 @@ public class UpgradeHexGrid : MonoBehaviour
 
         if (installedTemplate.ChipType == ChipType.Modifier && StatsInCommon(installedTemplate, draggedTemplate))
         {
-            if (draggedTemplate.ChipType == ChipType.Base || draggedTemplate.ChipType == ChipType.Trigger)
+            if (draggedTemplate.ChipType == ChipType.SpellCard || draggedTemplate.ChipType == ChipType.Trigger)
             {
                 return true;
             }

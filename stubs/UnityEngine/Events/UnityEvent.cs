@@ -1,0 +1,36 @@
+// Stand-in for Unity's UnityEngine.Events: events whose listeners are added in code and called by Invoke.
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+
+    public class UnityEvent
+    {
+        private List<UnityAction> m_Calls = new List<UnityAction>();
+
+        public void AddListener(UnityAction call) => m_Calls.Add(call);
+        public void RemoveAllListeners() => m_Calls.Clear();
+
+        public void Invoke()
+        {
+            foreach (UnityAction call in m_Calls.ToArray())
+                call();
+        }
+    }
+
+    public class UnityEvent<T0>
+    {
+        private List<UnityAction<T0>> m_Calls = new List<UnityAction<T0>>();
+
+        public void AddListener(UnityAction<T0> call) => m_Calls.Add(call);
+        public void RemoveAllListeners() => m_Calls.Clear();
+
+        public void Invoke(T0 arg0)
+        {
+            foreach (UnityAction<T0> call in m_Calls.ToArray())
+                call(arg0);
+        }
+    }
+}
