@@ -1,6 +1,7 @@
 // Host helpers for composing scenes and prefabs in code (what Unity's editor and inspector do).
 using System;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 
 public static class Build
@@ -42,7 +43,8 @@ public static class Build
 				else if (ft.IsClass && !ft.IsAbstract && !typeof(UnityEngine.Object).IsAssignableFrom(ft) && !typeof(Delegate).IsAssignableFrom(ft)
 					&& (ft.IsSerializable || ft.Namespace == "UnityEngine.Events") && depth < 7)
 				{
-					object value = Activator.CreateInstance(ft, true);
+					object value = ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+						? Activator.CreateInstance(ft, true) : RuntimeHelpers.GetUninitializedObject(ft);
 					f.SetValue(target, value);
 					Defaults(value, depth + 1);
 				}

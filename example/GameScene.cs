@@ -10,7 +10,7 @@ public static class GameScene
 {
 	public static void Build()
 	{
-		Scenes.Common("MusicStage");
+		MusicPlayer music = Scenes.Common("MusicStage");
 
 		// First, so that a scene started directly has its run before the others wake.
 		SetupDebugRunProfile setup = Add<SetupDebugRunProfile>("SetupDebugRunProfile");
@@ -27,7 +27,7 @@ public static class GameScene
 		camera.transform.position = new Vector3(0f, 0f, -10f);
 		camera.orthographic = true;
 		camera.orthographicSize = 15f;
-		camera.gameObject.AddComponent<GameplayCamera>();
+		global::Build.Add<GameplayCamera>(camera.gameObject);
 		LibraryRotateCamera library = Add<LibraryRotateCamera>("LibraryCamera", camera.transform);
 		Set(library, "_camera", library.gameObject.AddComponent<Camera>());
 		Set(library, "_handleRotation", true);
@@ -52,10 +52,10 @@ public static class GameScene
 		BoxCollider2D hazard = Add<BoxCollider2D>("PlayerDamageArea");
 		hazard.transform.position = new Vector3(0f, -15f, 0f);
 		hazard.size = new Vector2(100000f, 2f);
-		Set(hazard.gameObject.AddComponent<PlayerDamageArea>(), "_collider", hazard);
+		Set(global::Build.Add<PlayerDamageArea>(hazard.gameObject), "_collider", hazard);
 
 		StageMusicPlayer stageMusic = Add<StageMusicPlayer>("StageMusicPlayer");
-		Set(stageMusic, "_musicPlayer", null);
+		Set(stageMusic, "_musicPlayer", music);
 		Set(stageMusic, "_startingTrack", Parts.Blank<AudioClip>("MusicStage"));
 		Set(stageMusic, "_stageMusicPair", new[] { Music("MusicBoss", 10f), Music("MusicStageLate", 600f), Music("MusicLunatic", 900f) });
 		Add<SteamRichPresence>("SteamRichPresence");
@@ -129,6 +129,8 @@ public static class GameScene
 		Set(upgrade, "_shadowContainer", Ui<RectTransform>("Shadows", upgrade.transform));
 
 		ExperienceManager experience = Add<ExperienceManager>("ExperienceManager");
+		// The trailer's delayed level-up is off in play: its wait is not cancelled when the run ends.
+		Set(experience, "_delayLevelUpForTrailer", false);
 		Set(experience, "_upgradeScreen", upgrade);
 		Set(experience, "_progressBar", experienceProgress);
 		Set(experience, "_levelText", levelText);
@@ -188,7 +190,7 @@ public static class GameScene
 
 	static T Add<T>(string name, Transform parent = null) where T : Component
 	{
-		return Obj(name, parent).AddComponent<T>();
+		return global::Build.Add<T>(Obj(name, parent));
 	}
 
 	static T Ui<T>(string name, Transform parent) where T : Component

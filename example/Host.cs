@@ -12,7 +12,15 @@ public static class Host
 	public static void Setup(string root = null)
 	{
 		if (s_setUp)
+		{
+			// Engine.Reset destroys the prefabs: make them again and point the assets at the new ones.
+			if (Prefabs.Get("TalentItem") == null)
+			{
+				Prefabs.Build();
+				Assets.Fill();
+			}
 			return;
+		}
 		s_setUp = true;
 
 		string dir = root != null ? Path.Combine(root, "Assets") : FindAssets(AppContext.BaseDirectory) ?? FindAssets(Directory.GetCurrentDirectory());
@@ -23,13 +31,23 @@ public static class Host
 		Prefabs.Build();
 		Assets.Fill();
 
-		Engine.RegisterScene("Splash", Scenes.Splash);
-		Engine.RegisterScene("Title", Scenes.Title);
-		Engine.RegisterScene("IntroStory", Scenes.IntroStory);
-		Engine.RegisterScene("Stage1", GameScene.Build);
-		Engine.RegisterScene("OutroStory", Scenes.OutroStory);
-		Engine.RegisterScene("Trailer", Scenes.Trailer);
-		Engine.RegisterScene("HexGridTest", Scenes.HexGridTest);
+		Register("Splash", Scenes.Splash);
+		Register("Title", Scenes.Title);
+		Register("IntroStory", Scenes.IntroStory);
+		Register("Stage1", GameScene.Build);
+		Register("OutroStory", Scenes.OutroStory);
+		Register("Trailer", Scenes.Trailer);
+		Register("HexGridTest", Scenes.HexGridTest);
+	}
+
+	// The player's log names each scene as it loads.
+	static void Register(string name, Action build)
+	{
+		Engine.RegisterScene(name, () =>
+		{
+			Debug.Log("Loading scene \"" + name + "\"");
+			build();
+		});
 	}
 
 	static string FindAssets(string from)

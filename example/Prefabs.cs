@@ -2,7 +2,6 @@
 // scene). Art and sounds are blank placeholders named after their role. Names follow /tmp/team/names.md.
 using System;
 using System.Collections.Generic;
-using Selrelia.ObjectPooling;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -54,7 +53,7 @@ public static class Prefabs
 
 	static T Root<T>(string name) where T : Component
 	{
-		return Root(name).AddComponent<T>();
+		return global::Build.Add<T>(Root(name));
 	}
 
 	static void Set(object target, string field, object value)
@@ -65,8 +64,7 @@ public static class Prefabs
 	static void Player()
 	{
 		PlayerController player = Root<PlayerController>("Player");
-		SpriteRenderer art = Parts.Sprite("Art", player.transform, "PatchouliSprite");
-		art.gameObject.AddComponent<Animator>();
+		Parts.Sprite("Art", player.transform, "PatchouliSprite");
 	}
 
 	static void Abilities()
@@ -105,19 +103,19 @@ public static class Prefabs
 
 	static void Enemies()
 	{
-		RepulsionEntity fairy = Enemy(Root("EnemyFairy"), 1).GetComponent<RepulsionEntity>();
+		RepulsionEntity fairy = NewEnemy(Root("EnemyFairy"), 1).GetComponent<RepulsionEntity>();
 		fairy.CanBeRepulsed = true;
 		fairy.CanRepulseOthers = true;
-		Enemy boss = Enemy(Root("EnemyBoss"), 3);
+		Enemy boss = NewEnemy(Root("EnemyBoss"), 3);
 		Sword(boss.gameObject);
-		Enemy(Root("EnemyMarisa"), 0);
+		NewEnemy(Root("EnemyMarisa"), 0);
 	}
 
 	// An enemy on go: art with an Animator, option points, the debuff display with its three particle
 	// systems, and the repulsion entity.
-	static Enemy Enemy(GameObject go, int options)
+	static Enemy NewEnemy(GameObject go, int options)
 	{
-		Enemy enemy = go.AddComponent<Enemy>();
+		Enemy enemy = global::Build.Add<Enemy>(go);
 		SpriteRenderer art = Parts.Sprite("Art", go.transform, go.name + "Sprite");
 		art.gameObject.AddComponent<Animator>();
 		Set(enemy, "_renderer", art);
@@ -136,13 +134,13 @@ public static class Prefabs
 		Set(debuffs, "_poisonParticles", Parts.Add<ParticleSystem>("Poison", debuffs.transform));
 		Set(enemy, "_enemyDebuffDisplay", debuffs);
 
-		go.AddComponent<RepulsionEntity>();
+		global::Build.Add<RepulsionEntity>(go);
 		return enemy;
 	}
 
 	static void Sword(GameObject boss)
 	{
-		FlandreSword sword = boss.AddComponent<FlandreSword>();
+		FlandreSword sword = global::Build.Add<FlandreSword>(boss);
 		Transform pivot = Parts.Object("SwordPivot", boss.transform).transform;
 		SpriteRenderer blade = Parts.Sprite("Blade", pivot, "FlandreSwordSprite");
 		Set(sword, "_spriteRenderer", blade);
@@ -191,7 +189,7 @@ public static class Prefabs
 	// A card cell: shadow, outer and inner frame images.
 	public static CardComponent Card(GameObject go)
 	{
-		CardComponent card = go.AddComponent<CardComponent>();
+		CardComponent card = global::Build.Add<CardComponent>(go);
 		card._shadow = Parts.Image("Shadow", go.transform);
 		card._outerImage = Parts.Image("Outer", go.transform);
 		card._innerImage = Parts.Image("Inner", go.transform);
@@ -206,7 +204,7 @@ public static class Prefabs
 
 		GameEventMarisaFlyby flyby = Root<GameEventMarisaFlyby>("GameEventMarisaFlyby");
 		Set(flyby, "_warningPrefab", warning);
-		Set(flyby, "_marisaFlyby", Enemy(Parts.Object("MarisaFlyby", flyby.transform), 0));
+		Set(flyby, "_marisaFlyby", NewEnemy(Parts.Object("MarisaFlyby", flyby.transform), 0));
 		Set(flyby, "_marisaFlybyTemplate", Assets.Get<EnemyTemplate>("MarisaFlyby"));
 		Set(flyby, "_beam", Parts.Add<LineRenderer>("Beam", flyby.transform));
 		Set(flyby, "_warningParticles", Parts.Add<ParticleSystem>("WarningParticles", flyby.transform));
@@ -282,9 +280,10 @@ public static class Parts
 		return Prefab ? Engine.CreatePrefab(name, parent) : global::Build.Object(name, parent);
 	}
 
+	// AddComponent with the defaults Unity's serializer gives a script (Build.Add).
 	public static T Add<T>(string name, Transform parent) where T : Component
 	{
-		return Object(name, parent).AddComponent<T>();
+		return global::Build.Add<T>(Object(name, parent));
 	}
 
 	public static T Blank<T>(string name) where T : Object

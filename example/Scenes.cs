@@ -11,7 +11,8 @@ public static partial class Scenes
 	// Game (with Startup on its object), LoadingScreen, SoundManager, MusicPlayer, SteamManager and
 	// SteamAchievements, so that any scene can be started. Game, LoadingScreen and SteamManager keep
 	// the first copy across scenes and drop later ones by their own code; the others are the scene's.
-	public static void Common(string music = "MusicTitle")
+	// Returns the scene's MusicPlayer (music: the name of its one placeholder clip).
+	public static MusicPlayer Common(string music = "MusicTitle")
 	{
 		GameObject game = Build.Object("Game");
 		Game config = Build.Add<Game>(game);
@@ -20,8 +21,7 @@ public static partial class Scenes
 		Build.Add<Startup>(game);
 
 		LoadingScreen loading = Ui<LoadingScreen>("LoadingScreen", null);
-		CanvasGroup cover = Ui<CanvasGroup>("Cover", loading.transform);
-		Img("Background", cover.transform, "LoadingBackground");
+		CanvasGroup cover = Img("Cover", loading.transform, "LoadingCover").gameObject.AddComponent<CanvasGroup>();
 		Build.Set(loading, "_canvasGroup", cover);
 		Build.Set(loading, "_loadingBar", Img("LoadingBar", cover.transform, "LoadingBar"));
 		Build.Set(loading, "_loadingInfo", Parts.Text("LoadingInfo", cover.transform, "Loading...").gameObject);
@@ -37,16 +37,17 @@ public static partial class Scenes
 
 		Build.Add<SteamManager>(Build.Object("SteamManager"));
 		Build.Add<SteamAchievements>(Build.Object("SteamAchievements"));
+		return player;
 	}
 
 	public static void Splash()
 	{
 		Common();
-		FadeOutIntro intro = Ui<FadeOutIntro>("Splash", null);
-		Img("Logo", intro.transform, "SplashLogo");
+		Image splash = Img("Splash", null, "SplashLogo");
+		FadeOutIntro intro = Build.Add<FadeOutIntro>(splash.gameObject);
 		Build.Set(intro, "_levelSelectScene", "Title");
-		Build.Set(intro, "_canvasGroup", intro.gameObject.AddComponent<CanvasGroup>());
-		Build.Set(intro, "_text", Parts.Text("Text", intro.transform, "A fan game").gameObject);
+		Build.Set(intro, "_canvasGroup", splash.gameObject.AddComponent<CanvasGroup>());
+		Build.Set(intro, "_text", Parts.Text("Text", splash.transform).gameObject);
 	}
 
 	public static void IntroStory()
@@ -140,7 +141,6 @@ public static partial class Scenes
 	internal static Toggle NewToggle(string name, Transform parent, string id)
 	{
 		Toggle toggle = Ui<Toggle>(name, parent);
-		Img("Checkmark", toggle.transform, "Checkmark");
 		if (id != null)
 			Label("Label", toggle.transform, id);
 		return toggle;
@@ -149,7 +149,6 @@ public static partial class Scenes
 	internal static Slider NewSlider(string name, Transform parent, string id)
 	{
 		Slider slider = Ui<Slider>(name, parent);
-		Img("Fill", slider.transform, "SliderFill");
 		if (id != null)
 			Label("Label", slider.transform, id);
 		return slider;
@@ -158,7 +157,7 @@ public static partial class Scenes
 	internal static TMP_Dropdown NewDropdown(string name, Transform parent, string id)
 	{
 		TMP_Dropdown dropdown = Ui<TMP_Dropdown>(name, parent);
-		Parts.Text("Caption", dropdown.transform);
+		dropdown.captionText = Parts.Text("Caption", dropdown.transform);
 		Label("Label", dropdown.transform, id);
 		return dropdown;
 	}

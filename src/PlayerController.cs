@@ -103,7 +103,11 @@ public class PlayerController : MonoBehaviour
         {
             ReadInput();
         }
+    }
 
+    // After every Update, so the abilities have counted down their own cooldowns this frame.
+    private void LateUpdate()
+    {
         if (CanFire)
         {
             FireSpellCards();
@@ -146,8 +150,7 @@ public class PlayerController : MonoBehaviour
     }
 
     /// <summary>
-    /// Spell cards fire by themselves at their chip's FireRate; the remainder carries over so the
-    /// rate holds at any frame time.
+    /// Spell cards fire by themselves at their chip's FireRate.
     /// </summary>
     private void FireSpellCards()
     {
@@ -161,7 +164,7 @@ public class PlayerController : MonoBehaviour
             float timer = _fireTimers[pair.Key] - Time.deltaTime;
             if (timer <= 0f)
             {
-                timer += 1f / pair.Key.GetStat(Statistic.FireRate);
+                timer = 1f / pair.Key.GetStat(Statistic.FireRate);
                 pair.Value.ActivateAbility(transform.position);
             }
             _fireTimers[pair.Key] = timer;

@@ -18,12 +18,6 @@ namespace UnityEngine
 
         public GameObject(string name) : this(name, false, typeof(Transform)) { }
 
-        public GameObject(string name, params Type[] components) : this(name, false, HasRect(components) ? typeof(RectTransform) : typeof(Transform))
-        {
-            foreach (Type t in components)
-                if (!typeof(Transform).IsAssignableFrom(t)) AddComponent(t);
-        }
-
         internal GameObject(string name, bool asset, Type transformType)
         {
             this.name = name;
@@ -32,12 +26,6 @@ namespace UnityEngine
             m_Transform.m_GameObject = this;
             m_Components.Add(m_Transform);
             Engine.Register(this);
-        }
-
-        static bool HasRect(Type[] types)
-        {
-            foreach (Type t in types) if (typeof(RectTransform).IsAssignableFrom(t)) return true;
-            return false;
         }
 
         public Transform transform { get { return m_Transform; } }
@@ -94,7 +82,7 @@ namespace UnityEngine
             return null;
         }
 
-        public T[] GetComponents<T>()
+        internal T[] GetComponents<T>()
         {
             List<T> list = new List<T>();
             foreach (Component c in m_Components)
@@ -102,22 +90,18 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
-
-        public T GetComponentInChildren<T>(bool includeInactive)
+        public T GetComponentInChildren<T>()
         {
-            if (!includeInactive && !activeInHierarchy) return default(T);
+            if (!activeInHierarchy) return default(T);
             T own = GetComponent<T>();
-            if (own != null && !(own is Object o && !o)) return own;
+            if (own != null) return own;
             foreach (Transform child in m_Transform.m_Children)
             {
-                T found = child.m_GameObject.GetComponentInChildren<T>(includeInactive);
-                if (found != null && !(found is Object fo && !fo)) return found;
+                T found = child.m_GameObject.GetComponentInChildren<T>();
+                if (found != null) return found;
             }
             return default(T);
         }
-
-        public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
@@ -140,7 +124,7 @@ namespace UnityEngine
             {
                 if (!t.m_GameObject.activeInHierarchy) continue;
                 T found = t.m_GameObject.GetComponent<T>();
-                if (found != null && !(found is Object fo && !fo)) return found;
+                if (found != null) return found;
             }
             return default(T);
         }

@@ -67,24 +67,14 @@ namespace UnityEngine
 
         public static string ToJson(object obj)
         {
-            return ToJson(obj, false);
-        }
-
-        public static string ToJson(object obj, bool prettyPrint)
-        {
             if (obj == null) return "";
-            return JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, s_Settings);
+            return JsonConvert.SerializeObject(obj, Formatting.None, s_Settings);
         }
 
         public static T FromJson<T>(string json)
         {
-            return (T)FromJson(json, typeof(T));
-        }
-
-        public static object FromJson(string json, Type type)
-        {
-            if (string.IsNullOrEmpty(json)) return null;
-            return JsonConvert.DeserializeObject(json, type, s_Settings);
+            if (string.IsNullOrEmpty(json)) return default(T);
+            return JsonConvert.DeserializeObject<T>(json, s_Settings);
         }
 
         public static void FromJsonOverwrite(string json, object objectToOverwrite)

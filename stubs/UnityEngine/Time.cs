@@ -20,10 +20,6 @@ namespace UnityEngine
 
         public static float unscaledTime { get { return (float)s_UnscaledTime; } }
 
-        public static float fixedTime { get { return (float)s_FixedTime; } }
-
-        public static int frameCount { get { return Engine.FrameCount; } }
-
         internal static void BeginFrame(float seconds)
         {
             s_UnscaledDeltaTime = seconds;
