@@ -208,8 +208,9 @@ public class Enemy : MonoBehaviour
             }
         }
         
-        // If the game is over, but we were spawned before that, despawn.
-        if (LevelManager.Current.IsGameOver && !_bulletPatternController.IsActive)
+        // If the game is over, but we were spawned before that, despawn. Script controlled enemies
+        // belong to no pool, so their script keeps them.
+        if (LevelManager.Current.IsGameOver && !_bulletPatternController.IsActive && _enemyBehaviour != EnemyBehaviour.ScriptControlled)
         {
             _bulletPatternController.Stop();
             _enemyBehaviour = EnemyBehaviour.Despawn;

@@ -49,9 +49,9 @@ public class CardUtilsTests
 		bool plusSeen = false, globalSeen = false;
 		for (int seed = 0; seed < 30; seed++)
 		{
-			List<ChipTemplate> offer = Offer(seed, 4, out int roll);
+			List<ChipTemplate> offer = Offer(seed, 8, out int roll);
 			Assert.Equal(offer.Count, offer.Distinct().Count());
-			Assert.True(offer.Count <= 4);
+			Assert.True(offer.Count <= 8);
 			Assert.DoesNotContain(Chip("FireSign"), offer);
 			Assert.True(Count(offer, ChipType.Global) <= 1);
 			Assert.Equal(roll > 50, offer.Contains(Game.Config.PlusOneChip));

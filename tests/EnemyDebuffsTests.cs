@@ -38,10 +38,15 @@ public class EnemyDebuffsTests
 	public void BurnTicksThirtyPercentOfTheStrongestHitForTheBurnDuration()
 	{
 		Begin();
+		UpgradeProfile upgrades = RunProfile.Current.UpgradeProfile;
+		Chip rune = UpgradeProfileTests.Place(upgrades, "BurnRune", 5, 5); // burn duration 3 + 1
+		upgrades.RefreshChipData();
 		_debuffs.AddBurn(20f);
+		upgrades.InstalledChips.Remove(rune);
+		upgrades.RefreshChipData();
+		_debuffs.AddBurn(5f); // weaker, and shorter now: still 6 a tick, for 4 ticks
 		Ticks(2);
 		Assert.Equal(94f, Health);
-		_debuffs.AddBurn(5f); // weaker: keeps 6 a tick, tops the ticks back up to 3
 		Ticks(6);
 		Assert.Equal(76f, Health);
 		Ticks(4);

@@ -1,4 +1,7 @@
 // LangConfigTemplate: strings per language, and what a missing string shows.
+using System;
+using System.IO;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -23,13 +26,26 @@ public class LangConfigTemplateTests
 	}
 
 	[Theory]
-	[InlineData(false, "Start")]
-	[InlineData(true, "id: <color=#ff00ff>titleStart</color>")]
-	public void ShowingIdsWorksOnlyInTheEditor(bool editor, string shown)
+	[InlineData(false, "Start", 0)]
+	[InlineData(true, "id: <color=#ff00ff>titleStart</color>", 1)]
+	public void TheEditorShowsIdsAndLogsEachMissingStringOnce(bool editor, string shown, int logged)
 	{
 		TestGame.Start();
-		TestGame.Set(Game.LangConfig, "DebugShowIds", true);
 		Application.isEditor = editor;
+		StringWriter log = new StringWriter();
+		TextWriter console = Console.Out;
+		Console.SetOut(log);
+		try
+		{
+			Game.LangConfig.GetLocalisedString("gone");
+			Game.LangConfig.GetLocalisedString("gone");
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
+		Assert.Equal(logged, Regex.Matches(log.ToString(), "Missing string").Count);
+		TestGame.Set(Game.LangConfig, "DebugShowIds", true);
 		Assert.Equal(shown, Game.LangConfig.GetLocalisedString("titleStart"));
 	}
 }

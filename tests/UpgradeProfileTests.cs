@@ -67,26 +67,30 @@ public class UpgradeProfileTests
 	public void LevelComesFromLinkedAndGlobalProvidersUpToTheCap()
 	{
 		Begin();
+		ChipTemplate booster = Template(ChipType.Global, StatProvider.ProvideGlobalStats, (Statistic.GlobalMoveSpeed, new[] { 0.1f, 0.2f }));
+		booster.LevelBonus = 1;
 		Chip plusA = Place(_profile, "PlusOne", 2, 0);
 		Chip plusB = Place(_profile, "PlusOne", -1, 0);
-		Chip global = Place(_profile, "Grimoire", 5, 5);
+		Chip global = Place(_profile, booster, 5, 5);
 		Place(_profile, "PlusOne", 0, 4); // unlinked
 		Chip modifier = Place(_profile, "DamageUp", 6, 5); // beside the global only
-		_profile.RefreshChipData();
 		_profile.RefreshChipData();
 
 		Assert.Equal(3, _weapon.Level);
 		Same(new[] { plusA, plusB, global }, _weapon.UsedChips.Where(c => c.ChipTemplate.LevelBonus > 0));
 		Assert.Equal(1, modifier.Level);
-		Assert.Equal(0, global.Level); // no stats, so its maximum level is 0
+		Assert.Equal(0, global.Level); // not raised by itself
+		Assert.Equal(0.1f, _profile.GlobalStats[Statistic.GlobalMoveSpeed], 4);
 
-		Place(_profile, "PlusTwo", 0, 1);
+		Chip plusTwo = Place(_profile, "PlusTwo", 0, 1);
+		_profile.InstalledChips.Remove(global);
 		_profile.RefreshChipData();
-		Assert.Equal(3, _weapon.Level); // FireSign has four levels: capped at 3
+		Assert.Equal(3, _weapon.Level); // linked 1 + 1 + 2, capped: FireSign has four levels
 
-		_profile.InstalledChips.RemoveAll(c => c.ChipTemplate.LevelBonus > 0 && c != global);
+		_profile.InstalledChips.Remove(plusTwo);
+		_profile.InstalledChips.Remove(plusB);
 		_profile.RefreshChipData();
-		Assert.Equal(1, _weapon.Level);
+		Assert.Equal(1, _weapon.Level); // worked out afresh, not from the previous level
 	}
 
 	[Fact]

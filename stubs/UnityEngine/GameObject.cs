@@ -12,7 +12,6 @@ namespace UnityEngine
         internal bool m_ActiveSelf = true;
         internal bool m_DontDestroy;
         internal bool m_IsAsset;         // a prefab asset: gets no messages, lives in no scene
-        internal bool m_DestroyQueued;
 
         public GameObject() : this("New Game Object") { }
 
