@@ -1,5 +1,5 @@
 // The prefabs, made in code as Unity's editor would have saved them (Engine.CreatePrefab: assets in no
-// scene). Art and sounds are blank placeholders named after their role. Names follow /tmp/team/names.md.
+// scene). Art and sounds are blank placeholders named after their role.
 using System;
 using System.Collections.Generic;
 using TMPro;

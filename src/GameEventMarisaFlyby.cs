@@ -46,6 +46,8 @@ public class GameEventMarisaFlyby : MonoBehaviour
     private bool _flipX = false;
     private float _height = 0f;
 
+    private Sequence _sequence;
+
     private void Start() {
         _warningParticles.Stop();
         _laserParticles.Stop();
@@ -63,7 +65,7 @@ public class GameEventMarisaFlyby : MonoBehaviour
 
         // Each wave slot is warning + flyby + break, e.g. 3 + 3 + 3 = 9 seconds with the defaults.
         var waveTime = (_marisaWarningTime + _marisaFlybyTime + _marisaBreakTime);
-        var sequence = DOTween.Sequence();
+        var sequence = _sequence = DOTween.Sequence();
         {
             var count = _bulletWaves[Mathf.Min(RunProfile.Current.Difficulty.BulletPatternIndex, _bulletWaves.Length - 1)];
             for (int i = 0; i < count; i++) {
@@ -86,6 +88,10 @@ public class GameEventMarisaFlyby : MonoBehaviour
             Destroy(_marisaFlyby.gameObject);
             Destroy(gameObject, 5f);
         });
+    }
+
+    private void OnDestroy() {
+        _sequence.Kill();
     }
 
     private void FlyByWarning() {

@@ -20,6 +20,9 @@ public class PlayerController : MonoBehaviour
     [SerializeField] private float _invincibilityOnHit = 1.5f;
     [SerializeField] private float _defeatDialogDelay = 1f;
 
+    [Header("Aim")]
+    [SerializeField] private float _joypadReticleDistance = 3f;
+
     private Dictionary<Chip, PlayerAbility> _abilities = new();
     private Dictionary<Chip, float> _fireTimers = new();
 
@@ -27,6 +30,7 @@ public class PlayerController : MonoBehaviour
     private bool _isForcedRegen;
     private float _invincibleTime;
     private Vector2 _facingDirection = Vector2.right;
+    private Vector2 _aimStickDirection;
 
     public float CollisionRadius => _collisionRadius;
     public float BulletCollisionRadius => _bulletCollisionRadius;
@@ -40,13 +44,22 @@ public class PlayerController : MonoBehaviour
     {
         get
         {
+            // With the joypad, the last way the aim stick pointed, or the facing direction before it has.
+            if (PlayerCursorUI.CurrentControlMode == PlayerCursorUI.ControlMode.JoypadControl)
+            {
+                return _aimStickDirection != Vector2.zero ? _aimStickDirection : _facingDirection;
+            }
+
             Vector3 mouseWorld = LevelManager.Current.GameplayCamera.ScreenToWorldPoint(Input.mousePosition);
             return ((Vector2)(mouseWorld - transform.position)).normalized;
         }
     }
 
-    // The cursor art is screen space, so the reticle sits on the mouse itself.
-    public Vector3 AimReticlePosition => Input.mousePosition;
+    // The cursor art is screen space, so the reticle sits on the mouse itself, or with the joypad on
+    // the screen point a set distance from the player along the aim.
+    public Vector3 AimReticlePosition => PlayerCursorUI.CurrentControlMode == PlayerCursorUI.ControlMode.JoypadControl
+        ? LevelManager.Current.GameplayCamera.WorldToScreenPoint(transform.position + (Vector3)(AimDirection * _joypadReticleDistance))
+        : Input.mousePosition;
 
     private float StaminaMax => RunProfile.Current.UpgradeProfile.GetGlobalStat(Statistic.GlobalStaminaMax);
 
@@ -127,6 +140,12 @@ public class PlayerController : MonoBehaviour
         else if (input.X < 0f)
         {
             _facingDirection = Vector2.left;
+        }
+
+        Vector2 aim = new Vector2(Input.GetAxis("HorizontalAnalogueAim"), Input.GetAxis("VerticalAnalogueAim"));
+        if (aim != Vector2.zero)
+        {
+            _aimStickDirection = aim.normalized;
         }
 
         float speed = RunProfile.Current.UpgradeProfile.GetGlobalStat(Statistic.GlobalMoveSpeed);

@@ -157,8 +157,8 @@ public class PlayerCursorUI : MonoBehaviour
         {
             Vector2 analogueMove = new Vector2(Input.GetAxisRaw("HorizontalAnalogue"), Input.GetAxisRaw("VerticalAnalogue"));
 
-            // Both components read the same horizontal aim axis.
-            Vector2 analogueAim = new Vector2(Input.GetAxisRaw("HorizontalAnalogueAim"), Input.GetAxisRaw("HorizontalAnalogueAim"));
+            // The aim stick's two axes, like the move stick's.
+            Vector2 analogueAim = new Vector2(Input.GetAxisRaw("HorizontalAnalogueAim"), Input.GetAxisRaw("VerticalAnalogueAim"));
 
             // A trigger mapped to Fire can count as a press when the axis goes below -0.25.
             if (analogueMove.magnitude > 0 || analogueAim.magnitude > 0 || Input.GetButton("Fire") || Input.GetAxis("Fire") < -0.25f)

@@ -95,7 +95,7 @@ public class JobsRunTests
 	static int Active<T>(string prefab) where T : Component => ObjectPoolManager.GetPool(Prefabs.Get<T>(prefab)).ActiveCount;
 
 	[Fact]
-	public void Job06_PlayerMovesBombsAndIsDefeated()
+	public void Job06_PlayerMovesAimsBombsAndIsDefeated()
 	{
 		PlayerController player = Begin();
 		Input.SetAxis("Horizontal", 1f);
@@ -105,6 +105,25 @@ public class JobsRunTests
 		Assert.True(x > 3f);
 		Assert.Equal(x - 3f, TestGame.Find<GameplayCamera>().transform.position.x, 3);
 		Assert.True(Active<Bullet>("Bullet") > 0);
+
+		// The aim stick takes the aim and keeps it at rest; the mouse takes it back.
+		Input.SetAxis("VerticalAnalogueAim", 1f);
+		Play(0.1f);
+		Input.SetAxis("VerticalAnalogueAim", 0f);
+		Play(1f);
+		Assert.Equal(PlayerCursorUI.ControlMode.JoypadControl, PlayerCursorUI.CurrentControlMode);
+		Vector2 up = new Vector2(0f, 1f), from = player.transform.position;
+		Assert.Contains(ObjectPoolManager.GetPool(Prefabs.Get<Bullet>("Bullet")).ActiveItems, b => (Field<Vector2>(b, "_velocity").normalized - up).magnitude < 0.01f);
+		Camera camera = LevelManager.Current.GameplayCamera;
+		Transform art = Field<Transform>(TestGame.Find<PlayerCursorUI>(), "_cursorArt");
+		Assert.True(((Vector2)camera.ScreenToWorldPoint(art.position) - (from + up * 3f)).magnitude < 0.01f);
+		Input.SetAxis("Mouse X", 0.5f);
+		Input.mousePosition = camera.WorldToScreenPoint(player.transform.position - Vector3.right * 5f);
+		Play(0.1f);
+		Input.SetAxis("Mouse X", 0f);
+		Assert.Equal(PlayerCursorUI.ControlMode.MouseControl, PlayerCursorUI.CurrentControlMode);
+		Assert.Equal(Input.mousePosition, art.position);
+		Assert.True((player.AimDirection - Vector2.left).magnitude < 0.01f);
 
 		Hold("Bomb");
 		Transform lives = TestGame.Find<HealthTrackerUI>().transform;
@@ -229,6 +248,22 @@ public class JobsRunTests
 		Assert.Equal(1f, Time.timeScale);
 		PlayerProfile saved = JsonUtility.FromJson<PlayerProfile>(File.ReadAllText(Path.Combine(TestGame.DataDir, "profile.sav")));
 		Assert.Equal(7, saved.Gold.Value);
+		Assert.Null(Engine.LastException);
+	}
+
+	// The flyby event's timeline dies with the game scene: quitting while it runs leaves the title clean.
+	[Fact]
+	public void Job12_QuittingDuringTheFlybyEventLeavesTheTitleWithoutItsWarnings()
+	{
+		Begin(infiniteLives: true);
+		PlayUntil(() => WaveManager.Instance.StageTime > 9f, 30f);
+		PauseScreenUI pause = TestGame.Find<PauseScreenUI>();
+		TestGame.Press(KeyCode.Escape);
+		Click(Field<GenericButtonUI>(pause, "_popDialogButton"));
+		Click(Field<GenericButtonUI>(pause, "_dialogQuitButton"));
+		Play(12f);
+		Assert.Equal("Title", Engine.ActiveScene);
+		Assert.Null(TestGame.Find<GameEventWarningUI>());
 		Assert.Null(Engine.LastException);
 	}
 

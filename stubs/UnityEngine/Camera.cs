@@ -19,6 +19,18 @@ namespace UnityEngine
             float y = (position.y / Screen.height * 2f - 1f) * halfHeight;
             return transform.position + transform.rotation * new Vector3(x, y, position.z);
         }
+
+        // The inverse of ScreenToWorldPoint: z is the distance in front of the camera.
+        public Vector3 WorldToScreenPoint(Vector3 position)
+        {
+            Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
+            float halfHeight = orthographic
+                ? orthographicSize
+                : local.z * (float)System.Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+            float x = (local.x / (halfHeight * aspect) + 1f) * 0.5f * Screen.width;
+            float y = (local.y / halfHeight + 1f) * 0.5f * Screen.height;
+            return new Vector3(x, y, local.z);
+        }
     }
 
     public class Canvas : Behaviour
