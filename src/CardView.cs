@@ -173,7 +173,7 @@ public class CardView
         transform.DOScale(1.0f, 0.25f).SetUpdate(true);
         transform.DOMoveZ(_grid.transform.position.z - _dragHeight, 0.25f, false)
             .SetUpdate(true);
-        SoundManager.PlaySound(_sfxDown, 1);
+        SoundManager.PlaySound(_sfxUp, 1);
     }
 
     public void MoveToWorldPosition(Vector3 worldPosition)

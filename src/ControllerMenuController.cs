@@ -31,6 +31,8 @@ public class ControllerMenuController : MonoBehaviour
     private float _inputCooldown;
     public IControllerMenu CurrentElement { get; private set; }
 
+    private ControllerMenuController _previous;
+
     private List<IControllerMenu> _elements = new List<IControllerMenu>();
 
     // ============================================
@@ -40,7 +42,8 @@ public class ControllerMenuController : MonoBehaviour
     private void OnEnable()
     {
         // The most recently enabled controller becomes Current; any other active one only logs a
-        // warning in Update.
+        // warning in Update until this one is disabled and hands Current back.
+        _previous = Current;
         Current = this;
         IsActive = true;
 
@@ -80,7 +83,7 @@ public class ControllerMenuController : MonoBehaviour
     {
         if(Current == this)
         {
-            Current = null;
+            Current = _previous != null && _previous.IsActive ? _previous : null;
         }
         IsActive = false;
     }

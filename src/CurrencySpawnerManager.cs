@@ -112,7 +112,7 @@ public class CurrencySpawnerManager : MonoBehaviour
         }
     }
 
-    public void TrackItemPickup(CollectableType type)
+    public void TrackItemPickup(CollectableType type, int value)
     {
         // Nothing is ignored without raising CollectedMetaItem; any other type still raises it.
         if(type == CollectableType.Nothing)
@@ -125,7 +125,7 @@ public class CurrencySpawnerManager : MonoBehaviour
         }
         else if (type == CollectableType.Gold)
         {
-            CollectedGold++;
+            CollectedGold += value;
         }
 
         CollectedMetaItem?.Invoke();

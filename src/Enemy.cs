@@ -35,6 +35,7 @@ public class Enemy : MonoBehaviour
 
     private float _aliveTime;
     private float _hitPauseRemaining;
+    private Sequence _deathSequence;
 
     private bool _isSineTravellingRight;
     private float _spawnY;
@@ -355,7 +356,8 @@ public class Enemy : MonoBehaviour
     private void HandleBodyCollision()
     {
         var player = LevelManager.Current.Player;
-        if (player == null)
+        // A fatally hit enemy waiting out its hit pause no longer hurts the player.
+        if (player == null || !IsAlive)
             return;
 
         if (MathUtils.CircleInCircle(transform.position, _bodyColliisonRadius, player.transform.position, player.CollisionRadius))
@@ -391,8 +393,8 @@ public class Enemy : MonoBehaviour
             RunProfile.Current.StatisticsProfile.LogDefeat();
             var fatalHitDirection = ((Vector2)transform.position - attackerPosition).normalized;
             // Death waits for the remaining hit pause, letting the flash play out before drops
-            // appear.
-            DOTween.Sequence().SetDelay(_hitPauseRemaining).OnComplete(() => Die(fatalHitDirection));
+            // appear; leaving the field before then cancels it (see OnDisable).
+            _deathSequence = DOTween.Sequence().SetDelay(_hitPauseRemaining).OnComplete(() => Die(fatalHitDirection));
         }
         
         return true;
@@ -594,9 +596,11 @@ public class Enemy : MonoBehaviour
 
     private void OnDisable()
     {
+        _deathSequence.Kill();
         if (CurrentCell != null)
         {
             CurrentCell.Enemies.Remove(this);
+            CurrentCell = null;
         }
         LevelManager.AllActiveEnemies.Remove(this);
     }

@@ -58,11 +58,13 @@ public class EnemyBulletPatternController {
         }
 
         _bulletEvents.Clear();
-        // A null event from the selector is still added and still counted in _neededFinishEvents.
+        // A selector with no event for this difficulty is skipped, as patterns are above.
         foreach (BulletPatternEventSelector bulletEvent in _enemyTemplate.BulletEventTemplateSelections) {
             BulletPatternEventTemplate bullet = bulletEvent.GetEvent(RunProfile.Current.Difficulty);
 
-            _bulletEvents.Add(bullet);
+            if (bullet != null) {
+                _bulletEvents.Add(bullet);
+            }
         }
 
         _neededFinishEvents = _bulletPatterns.Count + _bulletEvents.Count;

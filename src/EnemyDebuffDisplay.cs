@@ -9,9 +9,10 @@ public class EnemyDebuffDisplay : MonoBehaviour {
     
     /// <summary>
     /// Subscribes to the debuff events; OnDestroy removes the same handlers so the debuffs object
-    /// holds no dead display.
+    /// holds no dead display, and a display populated again leaves its previous debuffs first.
     /// </summary>
     public void Populate(EnemyDebuffs enemyDebuffs) {
+        OnDestroy();
         _enemyDebuffs = enemyDebuffs;
 
         _enemyDebuffs.OnFrostStart += FrostStart;

@@ -121,8 +121,8 @@ public class ExperienceItem : MonoBehaviour {
         if(CollectableType == CollectableType.XP) {
             RunProfile.Current.ExperienceProfile.ApplyXP(Value);
         } else if (CollectableType == CollectableType.Gold) {
-            // Gold and books add 1 each, ignoring Value, which only XP uses.
-            PlayerProfile.Current.Gold.Adjust(1);
+            // Gold adds its Value, which grows when pickups merge; books add 1 each.
+            PlayerProfile.Current.Gold.Adjust(Value);
         } else if(CollectableType == CollectableType.Book) {
             PlayerProfile.Current.Books.Adjust(1);
 
@@ -131,7 +131,7 @@ public class ExperienceItem : MonoBehaviour {
             }
         }
 
-        CurrencySpawnerManager.Current.TrackItemPickup(CollectableType);
+        CurrencySpawnerManager.Current.TrackItemPickup(CollectableType, Value);
 
         CleanUpAndPool();
     }
@@ -230,6 +230,7 @@ public class ExperienceItem : MonoBehaviour {
     public void OnDisable() {
         if(_currentCell != null) {
             _currentCell.PowerUpItems.Remove(this);
+            _currentCell = null;
         }
     }
 

@@ -43,6 +43,8 @@ public class GenericButtonUI : MonoBehaviour, IPointerEnterHandler, IControllerM
 
     public bool clickInteractable = true;
 
+    private bool _isFiring;
+
     [HideInInspector]
     public bool interactable
     {
@@ -82,8 +84,8 @@ public class GenericButtonUI : MonoBehaviour, IPointerEnterHandler, IControllerM
             return;
         }
 
-        // The flag clears only in the tween's OnComplete, so a killed tween would leave every
-        // button locked.
+        // The flag clears in the tween's OnComplete, or in OnDestroy when the button dies with its
+        // tween.
         if (IsAnyButtonFiring)
         {
             // don't allow rapid successsion of clicks
@@ -91,6 +93,7 @@ public class GenericButtonUI : MonoBehaviour, IPointerEnterHandler, IControllerM
         }
 
         IsAnyButtonFiring = true;
+        _isFiring = true;
 
         // onStartClick fires at once, but onClick waits about 0.125 s for the punch to finish.
         onStartClick?.Invoke();
@@ -105,10 +108,20 @@ public class GenericButtonUI : MonoBehaviour, IPointerEnterHandler, IControllerM
             .SetUpdate(true)
             .OnComplete(() =>
             {
-                onClick?.Invoke();
-
+                // Cleared first, so a handler that throws does not keep every button locked.
                 IsAnyButtonFiring = false;
+                _isFiring = false;
+
+                onClick?.Invoke();
             });
+    }
+
+    private void OnDestroy()
+    {
+        if (_isFiring)
+        {
+            IsAnyButtonFiring = false;
+        }
     }
 
     public Vector2 Position()

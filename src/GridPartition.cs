@@ -117,10 +117,8 @@ public class GridPartition : MonoBehaviour
         // and offset 0, x = 0.9 maps to column 0 and x = 1.1 maps to column 1.
         position = position - s_offset + (Vector2.one * 0.5f * s_cellSize);
 
-        // The (int) cast truncates toward zero, so a value of -0.5 becomes column 0, not -1.
-        // Points just below or left of the grid can therefore land in row or column 0 instead of
-        // returning null.
-        return GetCellOrNull(new Vector2Int((int)(position.x / s_cellSize), (int)(position.y / s_cellSize)));
+        // Flooring makes a value of -0.5 column -1, so points below or left of the grid return null.
+        return GetCellOrNull(new Vector2Int(Mathf.FloorToInt(position.x / s_cellSize), Mathf.FloorToInt(position.y / s_cellSize)));
     }
 
     public static GridPartitionCell GetCellOrNull(Vector2Int coordinates)

@@ -98,7 +98,7 @@ public class PlayerAbilityBullet : PlayerAbility
     {
         if (ChipTemplate.ChipType == ChipType.Trigger)
         {
-            if (_activateCooldown == 0)
+            if (_activateCooldown <= 0)
             {
                 return 0;
             }

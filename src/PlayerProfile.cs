@@ -136,9 +136,11 @@ public class PlayerProfile
 			_current.Migrate();
 			_current.TalentProfile.LoadTalentProfile();
 		}
-		catch
+		catch (System.Exception e)
 		{
-			Debug.LogFormat("<color=#ff0000>Game failed to load ({0})</color>\nData: {1}", Application.persistentDataPath + "/profile.sav", text);
+			Debug.LogFormat("<color=#ff0000>Game failed to load ({0})</color>\nData: {1}\n{2}", Application.persistentDataPath + "/profile.sav", text, e);
+			// The unreadable save is kept aside, since the fresh profile's next save replaces it.
+			File.Copy(Application.persistentDataPath + "/profile.sav", Application.persistentDataPath + "/profile.sav.bak", true);
 			_current = new PlayerProfile();
 		}
 	}

@@ -82,9 +82,8 @@ public class SetupDebugRunProfile : MonoBehaviour
         {
             string folder = string.Format("{0}/Screenshots", Application.persistentDataPath);
             System.IO.Directory.CreateDirectory(folder);
-            // The hh format is a 12-hour clock with no AM/PM marker, so a morning and an evening
-            // capture can get the same name and overwrite each other.
-            ScreenCapture.CaptureScreenshot(string.Format("{0}/s_{1:yyyy_MM_dd hh_mm_ss}.png", folder, System.DateTime.Now));
+            // HH is the 24-hour clock, so a morning and an evening capture get different names.
+            ScreenCapture.CaptureScreenshot(string.Format("{0}/s_{1:yyyy_MM_dd HH_mm_ss}.png", folder, System.DateTime.Now));
         }
     }
 }

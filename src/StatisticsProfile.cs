@@ -35,7 +35,7 @@ public class StatisticsProfile
 		// entries for each known weapon so chart rows stay aligned.
 		if (MaximumTimeSteps - 1 != num)
 		{
-			for (int i = MaximumTimeSteps; i < num; i++)
+			for (int i = MaximumTimeSteps + 1; i < num; i++)
 			{
 				if (!LoggedDamage.ContainsKey(i))
 				{

@@ -223,7 +223,9 @@ public class UpgradeScreenUI : MonoBehaviour
             foreach (var neighborCoords in chip.Origin.Neighbors())
             {
                 var value = _grid.GetContent(neighborCoords);
-                if (value != null)
+                // A chip over several tiles is among its own origin's neighbours; it is not in the
+                // dictionary yet.
+                if (value != null && value != chip)
                 {
                     var card = _cardToViewDict[value];
                     

@@ -166,14 +166,10 @@ public class WaveManager : MonoBehaviour
                 int modifiedMinimumCount = Mathf.FloorToInt(_zakoWave.MinimumCount 
                                                             * RunProfile.Current.Difficulty.SpawnModifier);
             
-                // A scaled minimum of zero returns without resetting _nextZakoTime, so this check
-                // repeats every frame.
-                if (modifiedMinimumCount == 0)
-                    return;
-                
                 // Spawns enough to refill up to the scaled minimum, and otherwise 0 or 1 at
                 // random; minimum 20 with SpawnModifier 1.5 and 25 alive gives max(0..1, 5) = 5.
-                int spawnCount = Mathf.Max(UnityEngine.Random.Range(0, 2), modifiedMinimumCount - LevelManager.AllActiveEnemies.Count);
+                // A scaled minimum of zero spawns nothing, and the interval still restarts below.
+                int spawnCount = modifiedMinimumCount == 0 ? 0 : Mathf.Max(UnityEngine.Random.Range(0, 2), modifiedMinimumCount - LevelManager.AllActiveEnemies.Count);
                 
                 for (int i = 0; i < spawnCount; i++)
                 {

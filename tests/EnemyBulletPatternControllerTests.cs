@@ -28,7 +28,8 @@ public class EnemyBulletPatternControllerTests
 		{
 			BulletPatternEventSelector selector = new BulletPatternEventSelector();
 			TestGame.Set(selector, "_bulletPatterns", new[] { bulletEvent, bulletEvent, bulletEvent, bulletEvent });
-			t.BulletEventTemplateSelections = new List<BulletPatternEventSelector> { selector };
+			// The second selector has no event for any difficulty.
+			t.BulletEventTemplateSelections = new List<BulletPatternEventSelector> { selector, new BulletPatternEventSelector() };
 		}
 		_enemy.transform.position = new Vector3(10f, 0f, 0f);
 		_controller = new EnemyBulletPatternController(_enemy, t);

@@ -77,6 +77,10 @@ public class JobsMenuTests
 	{
 		TestGame.Start("Title");
 		TestGame.Frames(2);
+		// A press cut short when its scene unloads leaves the buttons of the next scene working.
+		((IPointerClickHandler)Named("TalentsButton").GetComponent<Selectable>()).OnPointerClick(new PointerEventData());
+		Engine.LoadScene("Title");
+		TestGame.Frames(2);
 		int today = (int)DateTime.Now.DayOfWeek;
 		Assert.True(Shown("BonusText"));
 
@@ -290,6 +294,10 @@ public class JobsMenuTests
 		Assert.Same(quit, ControllerMenuController.Current.CurrentElement);
 		Transform art = Named("CursorArt").transform;
 		Assert.Equal((Vector3)quit.CursorPosition(), art.position);
+		// A second menu opened over this one and closed again hands the navigation back.
+		ControllerMenuController menu = ControllerMenuController.Current;
+		UnityEngine.Object.Instantiate(menu).gameObject.SetActive(false);
+		Assert.Same(menu, ControllerMenuController.Current);
 
 		Input.SetButton("JoySubmit", true);
 		TestGame.Frames(12);

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Selrelia.ObjectPooling;
+using Settworks.Hexagons;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -168,6 +169,35 @@ public class JobsRunTests
 		Assert.Null(Engine.LastException);
 	}
 
+	// An enemy taken off the field while its fatal hit holds it neither hurts the player nor dies
+	// again; woken where it left, it is back in its grid cell.
+	[Fact]
+	public void Job08_AnEnemyTakenOffTheFieldBeforeItsDelayedDeathStaysGone()
+	{
+		PlayerController player = Begin();
+		EnemyTemplate fairy = Assets.Get<EnemyTemplate>("DanmakuFairy");
+		ObjectPool pool = ObjectPoolManager.GetPool(fairy.Prefabs[0]);
+		Enemy enemy = pool.Get<Enemy>();
+		enemy.transform.position = player.transform.position;
+		enemy.Setup(fairy, 1f, true);
+		enemy.WakeFromPool(pool);
+		int lives = RunProfile.Current.UpgradeProfile.CurrentLives, drops = Active<ExperienceItem>("ExperienceItem");
+
+		enemy.TryTakeDamage(100000f, Vector2.zero, 1f);
+		Play(0.1f);
+		Assert.Equal(lives, RunProfile.Current.UpgradeProfile.CurrentLives);
+		enemy.ReturnToPool();
+		Play(1.5f);
+		Assert.Equal(0, pool.ActiveCount);
+		Assert.Equal(drops, Active<ExperienceItem>("ExperienceItem"));
+
+		Assert.Same(enemy, pool.Get<Enemy>());
+		enemy.Setup(fairy, 1f, true);
+		enemy.WakeFromPool(pool);
+		Assert.Contains(enemy, enemy.CurrentCell.Enemies);
+		Assert.Null(Engine.LastException);
+	}
+
 	[Fact]
 	public void Job09_PickupsAreCollectedAndTheUpgradeScreenOpensWithEveryLevel()
 	{
@@ -203,6 +233,15 @@ public class JobsRunTests
 		Assert.False(screen.gameObject.activeSelf);
 		Assert.False(TimeManager.IsPaused);
 		Assert.Equal(2, RunProfile.Current.UpgradeProfile.InstalledChips.Count);
+
+		// A level bonus over two tiles set down pulses its neighbours, not itself.
+		UpgradeHexGrid board = Field<UpgradeHexGrid>(screen, "_grid");
+		Chip bonus = new Chip(Assets.Get<ChipTemplate>("PlusOne"));
+		bonus.ComponentOffsets.Add(HexCoord.zero);
+		bonus.ComponentOffsets.Add(new HexCoord(1, 0));
+		bonus.Origin = board.HexGrid.AllTiles().First(h => board.CanChipFit(bonus, h));
+		RunProfile.Current.UpgradeProfile.AddChip(bonus);
+		TestGame.Call(screen, "VibrateUpgrades", bonus);
 		Assert.Null(Engine.LastException);
 	}
 
@@ -223,6 +262,19 @@ public class JobsRunTests
 			return false;
 		}, 20f);
 		Assert.Equal(CurrencySpawnerManager.Current.CollectedGold.ToString("n0"), Text(TestGame.Find<GameCurrencyDisplayUI>(), "_gold"));
+
+		// Two gold pickups merged into one are worth both when it is collected.
+		int before = PlayerProfile.Current.Gold.Value, counted = CurrencySpawnerManager.Current.CollectedGold;
+		ExperienceItem[] pair = { gold.Get<ExperienceItem>(), gold.Get<ExperienceItem>() };
+		foreach (ExperienceItem item in pair)
+		{
+			item.transform.position = player.transform.position + Vector3.right * 3f;
+			item.WakeFromPool(Vector2.zero, 1, CollectableType.Gold, gold);
+		}
+		TestGame.Call(pair[0], "TryCombineWithOtherPowerUps");
+		TestGame.Call(pair[0], "Collect");
+		Assert.Equal(before + 2, PlayerProfile.Current.Gold.Value);
+		Assert.Equal(counted + 2, CurrencySpawnerManager.Current.CollectedGold);
 		Assert.Null(Engine.LastException);
 	}
 

@@ -1,4 +1,5 @@
-// PlayerProfile: first run, save and load, the version 1 to 2 migration, a failed load, clears.
+// PlayerProfile: first run, save and load, the version 1 to 2 migration, a failed load (its file
+// kept aside), clears.
 using System.IO;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -70,18 +71,21 @@ public class PlayerProfileTests
 	}
 
 	[Fact]
-	public void ACorruptSaveGivesAFreshProfile()
+	public void ACorruptSaveGivesAFreshProfileAndIsKeptAside()
 	{
 		TestGame.Start();
 		PlayerProfile.Current.Gold.Adjust(50);
 		PlayerProfile.Current.SeenCutscenes.Add("intro");
 		PlayerProfile.SaveProfile();
-		File.WriteAllText(SaveFile, "{\"SaveVersion\": 2, \"Gold\": {");
+		string corrupt = "{\"SaveVersion\": 2, \"Gold\": {";
+		File.WriteAllText(SaveFile, corrupt);
 
 		PlayerProfile loaded = Reload();
 		Assert.Equal(Game.Config.StartingGold, loaded.Gold.Value);
 		Assert.Empty(loaded.SeenCutscenes);
 		Assert.NotNull(loaded.TalentProfile);
+		PlayerProfile.SaveProfile();
+		Assert.Equal(corrupt, File.ReadAllText(SaveFile + ".bak"));
 	}
 
 	[Fact]

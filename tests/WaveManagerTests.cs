@@ -1,4 +1,5 @@
-// WaveManager's timed events: due in list order, filtered by difficulty range and day of month.
+// WaveManager's timed events: due in list order, filtered by difficulty range and day of month;
+// the zako spawn clock.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -51,5 +52,23 @@ public class WaveManagerTests
 		TestGame.Set(waves, "StageTime", 60f);
 		TestGame.Call(waves, "UpdateEventSpawning");
 		Assert.Equal(new[] { "normal", "onTheDay", "notOtherDay", "later", "unsorted" }, Marker.Fired);
+	}
+
+	// A wave whose scaled minimum is zero spawns nothing, but its spawn clock still runs, so the
+	// next wave does not make up for every interval it skipped.
+	[Fact]
+	public void AWaveThatSpawnsNothingKeepsItsSpawnClock()
+	{
+		TestGame.Start();
+		TestGame.Run("Normal");
+		TestGame.Arena();
+		StageTemplate stage = ScriptableObject.CreateInstance<StageTemplate>();
+		stage.ZakoStages = new List<ZakoWave> { new ZakoWave { Duration = 5f, SpawnInterval = 1f, MinimumCount = 0 } };
+		WaveManager waves = WaveManager.Instance;
+		waves.BeginSpawning(stage);
+		Engine.Step(0.5f); // every call below advances half a second
+		for (int i = 0; i < 8; i++)
+			TestGame.Call(waves, "UpdateZakoSpawning");
+		Assert.True((float)TestGame.Get(waves, "_nextZakoTime") > 0f);
 	}
 }

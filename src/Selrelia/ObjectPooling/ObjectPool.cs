@@ -68,7 +68,7 @@ namespace Selrelia.ObjectPooling {
 		}
 
 		public override string ToString() {
-			if (_statPrewarmedCount > 1) {
+			if (_statPrewarmedCount > 0) {
 				// Yellow when the peak exceeded the prewarm, e.g. prewarm 10 and peak 14.
 				if (_statPrewarmedCount < _statMaxActiveCount) {
 					return $"<color=#ffee33>Object Pool {_prefab.name}. Most Active: {_statMaxActiveCount}. Prewarmed: {_statPrewarmedCount}.</color>";
