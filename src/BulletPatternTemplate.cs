@@ -1,67 +1,54 @@
 using UnityEngine;
 
-[System.Serializable]
-public class BulletPatternEventSelector
+[CreateAssetMenu(menuName = "*** Schema/Bullet Pattern Template" , fileName = "New Bullet Pattern Template",  order = 9999)]
+public class BulletPatternTemplate : ScriptableObject
 {
-    [SerializeField] private BulletPatternEventTemplate[] _bulletPatterns;
-    /// <summary>
-    /// Returns null when the index is past the end of the array. A negative index is not caught and
-    /// throws.
-    /// </summary>
-    private BulletPatternEventTemplate GetEvent(int index)
-    {
-        if(_bulletPatterns == null || _bulletPatterns.Length <= index)
-        {
-            return null;
-        }
-        int capped = Mathf.Min(index, _bulletPatterns.Length);
-        return _bulletPatterns[capped];
-    }
+	[Header("Enemy")]
+	public float StartingDelay;
+	public bool _pauseMovementWhileFiring;
+	public bool UseOptions;
+	public int OptionIndex;
+	public bool FireFromOriginNotOption;
 
-    /// <summary>
-    /// Picks the event for a difficulty through its BulletPatternIndex; it can return null.
-    /// </summary>
-    public BulletPatternEventTemplate GetEvent(DifficultyTemplate difficulty)
-    {
-        return GetEvent(difficulty.BulletPatternIndex);
-    }
-}
+	[Header("Pulse")]
+	public BulletPatternBulletTemplate BulletTemplate;
+	public BulletPatternPulse Pulse;
+	public BulletPatternAiming Aiming;
 
-[CreateAssetMenu(fileName = "New Bullet Event Template", menuName = "*** Schema/Bullet Event Template", order = 9999)]
-public class BulletPatternEventTemplate : ScriptableObject
-{
-    public string BulletTag;
-    public float TriggerTime;
+	public Sprite[] WaveBulletSpriteOverride;
 
-    [Space]
-    public bool DoChangeSpeed;
-    public float EndSpeed;
-    public float LerpTime;
+	public BulletPatternPulseLogic PulseLogic;
 
-    public bool DoRandomiseDirection;
+	public bool FlipPulse;
 
-    [Space]
-    public bool DoChangeTag;
-    public string NewTag;
+	/// <summary>
+	/// Only chooses whether Pulse and PulseMod combine by + or by *; both operators change the left
+	/// operand in place.
+	/// </summary>
+	[Tooltip("These are additive, not multiplcicativiiviitee")]
+	public BulletPatternPulse PulseMod;
 
-    [Space]
-    public GameObject ParticlesOnOwner;
+	/// <summary>
+	/// Starts at 1.5 when the asset is created.
+	/// </summary>
+	public float SpawnDistance = 1.5f;
 
-    [Space]
-    public bool MeilingTrigger = false;
-    
-    [Space]
-    public bool SakuyaTrigger = false;
-    public BulletPatternBulletTemplate SakuyaKnifeBulletTemplate;
-    public BulletPatternPulse SakuyaKnifePulse;
-    
-    [Space]
-    public bool FlandreTrigger = false;
+	[Header("Wave")]
+	public int Waves = 1;
 
-    [Space]
-    public bool RumiaTrigger = false;
-    public bool RumiaCanHomeTowards;
+	public enum BulletPatternAiming
+	{
+		RandomAngleEachWave,
+		PlayerFirstWave,
+		PlayerEachWave,
+		Absolute,
+		RandomFirstWaveOnly,
+		OptionAngle
+	}
 
-    public AudioClip Sfx;
-    public string AnimatorTrigger;
+	public enum BulletPatternPulseLogic
+	{
+		Add,
+		Multiply
+	}
 }
