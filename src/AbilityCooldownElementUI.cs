@@ -41,7 +41,7 @@ public class AbilityCooldownElementUI : MonoBehaviour
     {
         // Static event, so the handler is removed again in OnDestroy to drop the reference to this
         // component.
-        PlayerController.OnStaminaExhausted += StaminaExhausted;
+        PlayerController.OnStaminaExhausted += ForcedRegenChanged;
     }
 
     // ============================================
@@ -64,10 +64,10 @@ public class AbilityCooldownElementUI : MonoBehaviour
     }
 
     // ============================================
-    // METHOD: StaminaExhausted
+    // METHOD: ForcedRegenChanged
     // ============================================
 
-    private void StaminaExhausted(bool isForcedRegen)
+    private void ForcedRegenChanged(bool isForcedRegen)
     {
         // While this is true, Update ignores the ability's own cooldown and shows the slot as full
         // and dimmed.
@@ -88,7 +88,7 @@ public class AbilityCooldownElementUI : MonoBehaviour
         }
         else
         {
-            bool toggleDarken = true;
+            bool showDimmer = true;
             float remainingCooldownPercent = _ability.GetRemainingCooldownPercent();
             _cooldown.fillAmount = _ability.GetRemainingCooldownPercent();
             if (remainingCooldownPercent <= 0)
@@ -96,7 +96,7 @@ public class AbilityCooldownElementUI : MonoBehaviour
                 _dimDelay -= Time.deltaTime;
                 if (_dimDelay <= 0.0f)
                 {
-                    toggleDarken = false;
+                    showDimmer = false;
                 }
             }
             else
@@ -107,7 +107,7 @@ public class AbilityCooldownElementUI : MonoBehaviour
                 _dimDelay = 0.05f;
             }
 
-            GameObjectUtils.SetActiveIfExists(_unavailableDimmer, toggleDarken);
+            GameObjectUtils.SetActiveIfExists(_unavailableDimmer, showDimmer);
         }
     }
 
@@ -117,6 +117,6 @@ public class AbilityCooldownElementUI : MonoBehaviour
 
     private void OnDestroy()
     {
-        PlayerController.OnStaminaExhausted -= StaminaExhausted;
+        PlayerController.OnStaminaExhausted -= ForcedRegenChanged;
     }
 }

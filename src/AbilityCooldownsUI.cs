@@ -37,16 +37,16 @@ public class AbilityCooldownsUI : MonoBehaviour
 
         PlayerController.OnChipAbilityInstalled += ChipInstalled;
 
-        GameplaySettingsUI.OnSettingsChanged += RefreshVisbility;
+        GameplaySettingsUI.OnSettingsChanged += RefreshVisibility;
 
-        RefreshVisbility();
+        RefreshVisibility();
     }
 
     // ============================================
-    // METHOD: RefreshVisbility
+    // METHOD: RefreshVisibility
     // ============================================
 
-    private void RefreshVisbility()
+    private void RefreshVisibility()
     {
         // PlayerPrefs.GetInt returns 0 for a missing key, so the panel stays hidden until
         // "ShowCooldowns" has been saved as 1.
@@ -85,7 +85,7 @@ public class AbilityCooldownsUI : MonoBehaviour
 
     private void OnDestroy()
     {
-        GameplaySettingsUI.OnSettingsChanged -= RefreshVisbility;
+        GameplaySettingsUI.OnSettingsChanged -= RefreshVisibility;
         PlayerController.OnChipAbilityInstalled -= ChipInstalled;
     }
 }

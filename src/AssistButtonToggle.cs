@@ -22,7 +22,7 @@ public class AssistButtonToggle : MonoBehaviour
 
         if(_toggle != null)
         {
-            _toggle.onValueChanged.AddListener((x) =>
+            _toggle.onValueChanged.AddListener((isOn) =>
             {
                 RefreshChanged();
             });
@@ -31,7 +31,6 @@ public class AssistButtonToggle : MonoBehaviour
 
     private void RefreshChanged()
     {
-        bool isOn = _toggle.isOn;
-        GameObjectUtils.SetActiveIfExists(_assistDialog, isOn);
+        GameObjectUtils.SetActiveIfExists(_assistDialog, _toggle.isOn);
     }
 }

@@ -51,9 +51,9 @@ public class BookMarksUI : MonoBehaviour
             }
             if (k < _shownWeekday)
             {
-                Vector3 localPosition2 = _bookmarks[k].transform.localPosition;
-                localPosition2.x *= -1f;
-                _bookmarks[k].transform.localPosition = localPosition2;
+                Vector3 mirroredPosition = _bookmarks[k].transform.localPosition;
+                mirroredPosition.x *= -1f;
+                _bookmarks[k].transform.localPosition = mirroredPosition;
             }
         }
     }

@@ -58,8 +58,8 @@ public class BossUI : MonoBehaviour
         // Generate lives UI
         for (int i = 0; i < _lives; i++)
         {
-            GameObject newObject = Instantiate(_livesPrefab, _livesBar);
-            _livesObjects.Add(newObject);
+            GameObject lifeIcon = Instantiate(_livesPrefab, _livesBar);
+            _livesObjects.Add(lifeIcon);
         }
 
         _healthBar.SetHealthBar(1.0f, true);
@@ -128,9 +128,9 @@ public class BossUI : MonoBehaviour
             }
 
             // Life icons are removed from the front of the list.
-            GameObject obj = _livesObjects[0];
-            _livesObjects.Remove(obj);
-            Destroy(obj.gameObject);
+            GameObject lifeIcon = _livesObjects[0];
+            _livesObjects.Remove(lifeIcon);
+            Destroy(lifeIcon.gameObject);
         }
         // Starts a 0.2s window in which further despawns cost no life. A counted despawn at t=10.0
         // ignores others until t=10.2.

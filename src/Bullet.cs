@@ -215,7 +215,7 @@ public class Bullet : MonoBehaviour
                 {
                     // Makes at most five random picks and may find no target this frame; the
                     // search retries next frame.
-                    for (int x = 0; x < 5; x++)
+                    for (int attempt = 0; attempt < 5; attempt++)
                     {
                         var enemy = LevelManager.AllActiveEnemies.RandomElement();
                         if (enemy.CanHomeTowards)
@@ -241,8 +241,7 @@ public class Bullet : MonoBehaviour
         if (_template.RotateTowardsFacingOnUpdate)
         {
             var direction = _velocity.normalized;
-            var rotation = Quaternion.Euler(0, 0, Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg);
-            transform.rotation = rotation;
+            transform.rotation = Quaternion.Euler(0, 0, Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg);
         }
 
         transform.position = updatedPosition;

@@ -169,7 +169,7 @@ public class BulletPattern
         for(int i = 0; i < bulletsToFire; i++)
         {
             ObjectPool pool = ObjectPoolManager.GetPool(Game.Config.EnemyBullet);
-            EnemyBullet item = pool.Get<EnemyBullet>();
+            EnemyBullet bullet = pool.Get<EnemyBullet>();
 
             Vector2 direction = MathUtils.RotateVector2(_direction, Mathf.Deg2Rad * _angleCurrent);
             direction = MathUtils.RotateVector2(direction, Mathf.Deg2Rad * _pulseCurrent.OffsetAngle);
@@ -182,7 +182,7 @@ public class BulletPattern
             Vector2 origin;
             if(_template.UseOptions == false || _template.FireFromOriginNotOption == true)
             {
-                origin = (Vector2)_controller.Owner.transform.position;
+                origin = _controller.Owner.transform.position;
             }
             else
             {
@@ -191,8 +191,8 @@ public class BulletPattern
 
             origin += _template.SpawnDistance * direction;
 
-            item.transform.position = origin;
-            item.Populate(pool, direction, _pulseCurrent, _template.BulletTemplate, sprite);
+            bullet.transform.position = origin;
+            bullet.Populate(pool, direction, _pulseCurrent, _template.BulletTemplate, sprite);
 
             _bulletsRemaining--;
             _angleCurrent += _angleStep;
@@ -211,10 +211,10 @@ public class BulletPattern
     {
         if(_template.UseOptions == false)
         {
-            return (Vector2)_controller.Owner.transform.position;
+            return _controller.Owner.transform.position;
         }
 
-        return (Vector2)_controller.Owner.OptionTransforms[_template.OptionIndex].transform.position;
+        return _controller.Owner.OptionTransforms[_template.OptionIndex].transform.position;
     }
 
     public Vector2 GetOptionAngle()

@@ -15,14 +15,14 @@ public static class CardUtils
         var templates = new List<ChipTemplate>();
         
         var pool = new List<ChipTemplate>(RunProfile.Current.CharacterTemplate.UsedChipTemplates);
-        var spellCardRatio = 0;
+        var installedSpellCards = 0;
 
         pool = pool.Where(x => !x.IsDisabled).ToList();
         
         var expLevel = RunProfile.Current.ExperienceProfile.CurrentLevel;
 
         // Acts as the copy limit for unique modifiers and globals: 1 normally, 2 with the talent.
-        var doubleUniquesTalent = PlayerProfile.Current.TalentProfile.HasTalentTag("doubleUniques") ? 2 : 1;
+        var uniqueCopyLimit = PlayerProfile.Current.TalentProfile.HasTalentTag("doubleUniques") ? 2 : 1;
         
         var uniqueCounts = new Dictionary<ChipTemplate, int>();
 
@@ -42,7 +42,7 @@ public static class CardUtils
         {
             if (chip.ChipTemplate.ChipType == ChipType.SpellCard || chip.ChipTemplate.ChipType == ChipType.Trigger)
             {
-                spellCardRatio++;
+                installedSpellCards++;
             }
             
             if (chip.ChipTemplate.IsUnique)
@@ -59,7 +59,7 @@ public static class CardUtils
                 // globals are removed once the copy limit is reached or they ignore the talent.
                 if ((chip.ChipTemplate.ChipType != ChipType.Modifier &&
                      chip.ChipTemplate.ChipType != ChipType.Global)
-                    || (uniqueCount >= doubleUniquesTalent || chip.ChipTemplate.IsUniqueEvenWithTalent))
+                    || (uniqueCount >= uniqueCopyLimit || chip.ChipTemplate.IsUniqueEvenWithTalent))
                 {
                     pool.Remove(chip.ChipTemplate);
                 }
@@ -69,7 +69,7 @@ public static class CardUtils
 
         var maxWeaponCards = (int)RunProfile.Current.UpgradeProfile.GetGlobalStat(Statistic.GlobalSpellCardSlots);
         
-        if (spellCardRatio >= maxWeaponCards)
+        if (installedSpellCards >= maxWeaponCards)
         {
             pool = pool.Where(x => x.ChipType != ChipType.SpellCard && x.ChipType != ChipType.Trigger).ToList();
         }
@@ -92,8 +92,8 @@ public static class CardUtils
         }
 
         // Values 0–50 offer a global and 51–99 the plus chip; from level 40 on both are offered.
-        var extraRng = Random.Range(0, 100);
-        if (extraRng > 50 || expLevel >= 40)
+        var extraRoll = Random.Range(0, 100);
+        if (extraRoll > 50 || expLevel >= 40)
         {
             count--;
             var plus = Game.Config.PlusOneChip;
@@ -101,7 +101,7 @@ public static class CardUtils
             pool.Remove(plus);
         }
 
-        if (extraRng <= 50 || expLevel >= 40)
+        if (extraRoll <= 50 || expLevel >= 40)
         {
             var poolGlobal = pool.Where(x => x.ChipType == ChipType.Global).ToList();
             if (poolGlobal.Count > 0)
@@ -113,25 +113,25 @@ public static class CardUtils
             }
         }
 
-        var globalsUsed = 0;
+        var spellCardsOffered = 0;
         
-        var poolGlobals = pool.Where(x => x.ChipType == ChipType.SpellCard || x.ChipType == ChipType.Trigger).ToList();
-        var tilesMax = 2;
+        var poolSpellCards = pool.Where(x => x.ChipType == ChipType.SpellCard || x.ChipType == ChipType.Trigger).ToList();
+        var maxSpellCardOffers = 2;
         // With three or more spell/trigger chips installed, even levels offer only one of them.
-        if (spellCardRatio >= 3 && expLevel % 2 == 0)
+        if (installedSpellCards >= 3 && expLevel % 2 == 0)
         {
-            tilesMax = 1;
+            maxSpellCardOffers = 1;
         }
-        for (var _ = 0; _ < tilesMax; _++)
+        for (var offer = 0; offer < maxSpellCardOffers; offer++)
         {
-            if (poolGlobals.Count > 0)
+            if (poolSpellCards.Count > 0)
             {
-                globalsUsed++;
+                spellCardsOffered++;
                 count--;
-                var trigCard = poolGlobals.RandomElement();
-                templates.Add(trigCard);
-                pool.Remove(trigCard);
-                poolGlobals.Remove(trigCard);
+                var spellCard = poolSpellCards.RandomElement();
+                templates.Add(spellCard);
+                pool.Remove(spellCard);
+                poolSpellCards.Remove(spellCard);
             }
         }
 
@@ -190,21 +190,21 @@ public static class CardUtils
             elements.Add(SpellCardNameComponent.Sign);
             for (var i = 0; i < elements.Count; i++)
             {
-                var el = elements[i];
+                var element = elements[i];
                 foreach (var cardNameComponent in Game.Config.SpellCardNaming)
                 {
-                    if (el != cardNameComponent.Component) continue;
-                    var s = Game.LangConfig.GetLocalisedString(cardNameComponent.LocIdentifier);
+                    if (element != cardNameComponent.Component) continue;
+                    var part = Game.LangConfig.GetLocalisedString(cardNameComponent.LocIdentifier);
                     if (cardNameComponent.ShouldRecolour && recolour)
                     {
                         // TextMeshPro rich-text tag; the colour is written as six-digit RGB hex.
-                        s = "<color=#" + ColorUtility.ToHtmlStringRGB(cardNameComponent.Color) + ">" + s + "</color>";
+                        part = "<color=#" + ColorUtility.ToHtmlStringRGB(cardNameComponent.Color) + ">" + part + "</color>";
                     }
 
                     // The separator follows every component, including the trailing sign.
-                    s += Game.LangConfig.GetLocalisedString(Game.Config.SpellCardSeparatorId);
+                    part += Game.LangConfig.GetLocalisedString(Game.Config.SpellCardSeparatorId);
                     
-                    cardName += s;
+                    cardName += part;
                     break;
                 }
             }

@@ -167,8 +167,7 @@ public class CardView
         // Running tweens are killed first, so a return or drop still in motion can't fight the
         // lift to drag height.
         transform.DOKill();
-        Vector3 rotation = Vector3.zero;
-        _rotationTransform.DORotate(rotation, 0.25f, RotateMode.Fast)
+        _rotationTransform.DORotate(Vector3.zero, 0.25f, RotateMode.Fast)
             .SetUpdate(true);
         transform.DOScale(1.0f, 0.25f).SetUpdate(true);
         transform.DOMoveZ(_grid.transform.position.z - _dragHeight, 0.25f, false)
@@ -231,8 +230,7 @@ public class CardView
 
         transform.DOKill();
 
-        Vector3 rotation = Vector3.zero;
-        _rotationTransform.DORotate(rotation, duration * 0.25f, RotateMode.Fast)
+        _rotationTransform.DORotate(Vector3.zero, duration * 0.25f, RotateMode.Fast)
             .SetUpdate(true);
         transform.localScale = Vector3.one;
 
@@ -326,8 +324,7 @@ public class CardView
             return;
         }
 
-        Vector3 newPosition = transform.position + (Vector3)eventData.delta;
-        transform.position = newPosition;
+        transform.position = transform.position + (Vector3)eventData.delta;
     }
 
     public void OnEndDrag(PointerEventData eventData)
@@ -428,8 +425,7 @@ public class CardView
                 }
             });
         transform.DOScale(_shopScale, 0.25f).SetUpdate(true);
-        Vector3 rotation = Vector3.zero;
-        _rotationTransform.DORotate(rotation, 0.25f, RotateMode.Fast)
+        _rotationTransform.DORotate(Vector3.zero, 0.25f, RotateMode.Fast)
             .SetUpdate(true);
 
         // A returned chip is removed from the installed list, so the run no longer counts it.

@@ -17,10 +17,10 @@ public class ChangeTitleScreenDayUI : MonoBehaviour
     private void Start()
     {
         _button.onClick.RemoveAllListeners();
-        _button.onClick.AddListener(DoStuff);
+        _button.onClick.AddListener(ChangeDay);
     }
 
-    private void DoStuff()
+    private void ChangeDay()
     {
         _titleScreenScript.ChangeWeekDay(adjustment);
     }

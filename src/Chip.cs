@@ -78,8 +78,7 @@ public class Chip
 		if (size > 0)
 		{
 			int index = Random.Range(0, attachmentPoints.Length);
-			HexCoord item = attachmentPoints[index];
-			ComponentOffsets.Add(item);
+			ComponentOffsets.Add(attachmentPoints[index]);
 		}
 	}
 

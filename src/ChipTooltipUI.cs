@@ -29,7 +29,7 @@ public class ChipTooltipUI : MonoBehaviour
         ChipTemplate template = chip.ChipTemplate;
         _name.text = CardUtils.GetFormattedCardName(template);
         _description.text = Game.LangConfig.GetLocalisedString(template.Desc);
-        _type.text = Game.LangConfig.GetLocalisedString(Game.Config.GetWeaponTriggerString(template.ChipType).DisplayName);
+        _type.text = Game.LangConfig.GetLocalisedString(Game.Config.GetChipTypeString(template.ChipType).DisplayName);
         // Chip levels count from 0.
         _level.text = $"Lv{chip.Level + 1}";
 

@@ -23,15 +23,15 @@ public class CloseAndPopDialogUI : MonoBehaviour
     {
         _button.onClick.AddListener(() =>
         {
-            PopCredits();
+            PopDialog();
         });
     }
 
     // ============================================
-    // METHOD: PopCredits
+    // METHOD: PopDialog
     // ============================================
 
-    private void PopCredits()
+    private void PopDialog()
     {
         // Hide first, then show. A _newDialog placed under this object would stay inactive in the
         // hierarchy.

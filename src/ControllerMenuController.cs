@@ -117,14 +117,14 @@ public class ControllerMenuController : MonoBehaviour
         {
             // 0.5 is the minimum dot product between the stick direction and the direction to a
             // candidate, which is 60 degrees either side.
-            IControllerMenu selectedButton = GetObjectInDirection(axis.normalized, 0.5f);
-            if (selectedButton != null)
+            IControllerMenu nextElement = GetObjectInDirection(axis.normalized, 0.5f);
+            if (nextElement != null)
             {
                 // The cooldown starts only after a successful move, so pointing at nothing lets
                 // the next frame try again.
                 _inputCooldown = 0.25f;
                 CurrentElement.IControllerMenuExit(this);
-                CurrentElement = selectedButton;
+                CurrentElement = nextElement;
                 CurrentElement.IControllerMenuEnter(this);
             }
         }
@@ -140,7 +140,7 @@ public class ControllerMenuController : MonoBehaviour
     // METHOD: GetObjectInDirection
     // ============================================
 
-    private IControllerMenu GetObjectInDirection(Vector2 direction, float wriggleRoom = 0.5f)
+    private IControllerMenu GetObjectInDirection(Vector2 direction, float minimumDot = 0.5f)
     {
         // First, remove items that fall outside of allowable 'angle'
         List<IControllerMenu> filteredEntries = new List<IControllerMenu>();
@@ -148,30 +148,30 @@ public class ControllerMenuController : MonoBehaviour
         Vector2 position = CurrentElement.Position();
         for (int i = 0; i < _elements.Count; i++)
         {
-            IControllerMenu wrappedElement = _elements[i];
+            IControllerMenu candidate = _elements[i];
             // A candidate at the same position as the current element gives a zero vector after
             // normalizing, a dot of 0, and is excluded.
-            if (wrappedElement != CurrentElement && Vector2.Dot(direction, (wrappedElement.Position() - position).normalized) >= wriggleRoom)
+            if (candidate != CurrentElement && Vector2.Dot(direction, (candidate.Position() - position).normalized) >= minimumDot)
             {
-                filteredEntries.Add(wrappedElement);
+                filteredEntries.Add(candidate);
             }
         }
 
         // The nearest candidate in the cone wins. The result is null when none qualify, and Update
         // then keeps the current selection.
-        IControllerMenu currentCheapest = null;
-        float cheapestRange = float.MaxValue;
+        IControllerMenu nearest = null;
+        float nearestDistance = float.MaxValue;
         for(int i = 0; i < filteredEntries.Count; i++)
         {
-            IControllerMenu wrappedElement = filteredEntries[i];
-            float distanceBetween = Vector2.Distance(position, wrappedElement.Position());
-            if (distanceBetween < cheapestRange)
+            IControllerMenu candidate = filteredEntries[i];
+            float distance = Vector2.Distance(position, candidate.Position());
+            if (distance < nearestDistance)
             {
-                cheapestRange = distanceBetween;
-                currentCheapest = wrappedElement;
+                nearestDistance = distance;
+                nearest = candidate;
             }
         }
 
-        return currentCheapest;
+        return nearest;
     }
 }

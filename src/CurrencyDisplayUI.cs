@@ -48,7 +48,7 @@ public class CurrencyDisplayUI : MonoBehaviour
     // METHOD: GoldChanged
     // ============================================
 
-    private void GoldChanged(int obj)
+    private void GoldChanged(int newValue)
     {
         _gold.text = PlayerProfile.Current.Gold.Value.ToString("n0");
 
@@ -63,7 +63,7 @@ public class CurrencyDisplayUI : MonoBehaviour
     // METHOD: BooksChanged
     // ============================================
 
-    private void BooksChanged(int obj)
+    private void BooksChanged(int newValue)
     {
         _books.text = PlayerProfile.Current.Books.Value.ToString("n0");
 

@@ -47,22 +47,22 @@ public class CurrencySpawnerManager : MonoBehaviour
 
     public void ConsiderSpawningGold(Vector2 position, Vector2 direction)
     {
-        float random = UnityEngine.Random.Range(0f, 1f);
+        float roll = UnityEngine.Random.Range(0f, 1f);
 
         // Gold drops only when the roll is at or below SpawnGoldChance; a chance of 0 still passes
         // on a roll of exactly 0.
-        if (random > Game.Config.SpawnGoldChance)
+        if (roll > Game.Config.SpawnGoldChance)
         {
             return;
         }
 
-        DifficultyTemplate diff = RunProfile.Current.Difficulty;
+        DifficultyTemplate difficulty = RunProfile.Current.Difficulty;
 
-        // Time is a fraction of GoldMaxTime; Mathf.Lerp clamps it, so past GoldMaxTime the count
+        // Progress is a fraction of GoldMaxTime; Mathf.Lerp clamps it, so past GoldMaxTime the count
         // stays at GoldEnd. With GoldStart 1, GoldEnd 5 and half the time gone, Lerp gives 3.
-        float time = WaveManager.Instance.StageTime / diff.GoldMaxTime;
+        float stageProgress = WaveManager.Instance.StageTime / difficulty.GoldMaxTime;
 
-        int goldCount = (int)Mathf.Lerp(diff.GoldStart, diff.GoldEnd, time);
+        int goldCount = (int)Mathf.Lerp(difficulty.GoldStart, difficulty.GoldEnd, stageProgress);
 
         SpawnGold(position, direction, goldCount, 1);
     }

@@ -32,12 +32,12 @@ public class DamageNumber : MonoBehaviour
         transform.DOKill();
 
         // Used as the rise duration, so crits take longer to cover the same one unit.
-        float height = isCrit ? 1f : 0.5f;
+        float riseDuration = isCrit ? 1f : 0.5f;
 
         _text.alpha = 1f;
         // The fade ends at 0.625 s, before a crit's 1 s rise finishes.
         _text.DOFade(0f, 0.125f).SetDelay(0.5f).OnComplete(ReturnToPool);
-        transform.DOMove(transform.position + Vector3.up, height);
+        transform.DOMove(transform.position + Vector3.up, riseDuration);
         transform.DOPunchScale(Vector3.one * 0.25f, 0.25f, 10);
     }
 

@@ -91,7 +91,7 @@ public class EndingScreen : MonoBehaviour
 
     public void Populate(bool victory)
     {
-        var stateProfile = RunProfile.Current.StatisticsProfile;
+        var statisticsProfile = RunProfile.Current.StatisticsProfile;
 
         _isVictory = victory;
 
@@ -101,36 +101,36 @@ public class EndingScreen : MonoBehaviour
         _graphImage.texture = _statsGraph.RenderTexture;
 
         // Maximum damage divided by 15 and rounded, e.g. 4500 shows "300".
-        _maximumDamage.text = Mathf.RoundToInt(stateProfile.MaximumDamage / 15.0f).ToString("N0");
+        _maximumDamage.text = Mathf.RoundToInt(statisticsProfile.MaximumDamage / StatisticsProfile.StepInterval).ToString("N0");
 
         // Steps become seconds as (steps - 1) * 15, never below 0. 9 steps is 120s, "02:00". Only
         // the minutes and seconds parts are shown, so 3725s shows "02:05".
-        System.TimeSpan t = System.TimeSpan.FromSeconds(Mathf.Max((stateProfile.MaximumTimeSteps - 1) * 15.0f, 0));
-        string answer = "";
-        answer += string.Format("{0:00}:{1:00}", t.Minutes, t.Seconds);
-        _maximumTime.text = answer;
+        System.TimeSpan span = System.TimeSpan.FromSeconds(Mathf.Max((statisticsProfile.MaximumTimeSteps - 1) * StatisticsProfile.StepInterval, 0));
+        string formattedTime = "";
+        formattedTime += string.Format("{0:00}:{1:00}", span.Minutes, span.Seconds);
+        _maximumTime.text = formattedTime;
 
-        int i = 0;
+        int colorIndex = 0;
         // Keeps the first installed chip for each template that was used in the run.
         Dictionary<ChipTemplate, Chip> actuallyInstalled = new Dictionary<ChipTemplate, Chip>();
         foreach (Chip chip in RunProfile.Current.UpgradeProfile.InstalledChips)
         {
-            if (stateProfile.UsedChipTemplates.Contains(chip.ChipTemplate) && !actuallyInstalled.ContainsKey(chip.ChipTemplate))
+            if (statisticsProfile.UsedChipTemplates.Contains(chip.ChipTemplate) && !actuallyInstalled.ContainsKey(chip.ChipTemplate))
             {
                 actuallyInstalled.Add(chip.ChipTemplate, chip);
             }
         }
 
-        // Legend order follows UsedChipTemplates. i advances only for shown entries, and past the
+        // Legend order follows UsedChipTemplates. colorIndex advances only for shown entries, and past the
         // last palette colour it reuses that one; with 5 colours the 7th entry gets colour 4.
-        foreach (ChipTemplate chipUsed in stateProfile.UsedChipTemplates)
+        foreach (ChipTemplate chipUsed in statisticsProfile.UsedChipTemplates)
         {
             if (actuallyInstalled.ContainsKey(chipUsed))
             {
                 DamageGraphKeyUI graphKeyUi = Instantiate(_damageGraphKeyPrefab, _gridLayoutGroup.transform);
-                Color c = _statsGraph.Colors[Mathf.Min(_statsGraph.Colors.Count - 1, i)];
-                graphKeyUi.Populate(actuallyInstalled[chipUsed], c, this);
-                ++i;
+                Color keyColor = _statsGraph.Colors[Mathf.Min(_statsGraph.Colors.Count - 1, colorIndex)];
+                graphKeyUi.Populate(actuallyInstalled[chipUsed], keyColor, this);
+                ++colorIndex;
             }
         }
 
@@ -143,12 +143,12 @@ public class EndingScreen : MonoBehaviour
 
         _difficultyText.text = Game.LangConfig.GetLocalisedString(RunProfile.Current.Difficulty.DisplayName);
 
-        t = System.TimeSpan.FromSeconds(WaveManager.Instance.StageTime);
-        answer = "";
-        answer += string.Format("{0:00}:{1:00}", t.Minutes, t.Seconds);
-        _timeText.text = answer;
+        span = System.TimeSpan.FromSeconds(WaveManager.Instance.StageTime);
+        formattedTime = "";
+        formattedTime += string.Format("{0:00}:{1:00}", span.Minutes, span.Seconds);
+        _timeText.text = formattedTime;
 
-        _koText.text = stateProfile.DefeatedEnemies.ToString("N0");
+        _koText.text = statisticsProfile.DefeatedEnemies.ToString("N0");
 
         // Activated only after every field is filled.
         GameObjectUtils.SetActiveIfExists(this, true);

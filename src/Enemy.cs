@@ -331,7 +331,7 @@ public class Enemy : MonoBehaviour
         transform.position = destination;
     }
 
-    private float _nextSpriteFliptime = 0f;
+    private float _nextSpriteFlipTime = 0f;
     public void HandleSpriteFlip(bool forceUpdate = false)
     {
         if (!forceUpdate && _enemyBehaviour != EnemyBehaviour.Charge && _enemyBehaviour != EnemyBehaviour.Danmaku)
@@ -339,7 +339,7 @@ public class Enemy : MonoBehaviour
 
         // After a flip the sprite is held for 0.25 seconds to stop it flickering when the player
         // is directly above or below.
-        if (Time.time < _nextSpriteFliptime)
+        if (Time.time < _nextSpriteFlipTime)
             return;
 
         var currentlyFlipped = _renderer.flipX;
@@ -349,7 +349,7 @@ public class Enemy : MonoBehaviour
         {
             _renderer.flipX = shouldFlip;
             // Ugh, hack. I need to look less twitchy.
-            _nextSpriteFliptime = Time.time + 0.25f;
+            _nextSpriteFlipTime = Time.time + 0.25f;
         }       
     }
 
@@ -556,9 +556,9 @@ public class Enemy : MonoBehaviour
 
         // Each hit's knockback is scaled by a modifier that shrinks to 70% per hit, down to 0.1,
         // so repeated hits push less; Setup resets it.
-        var knockbackMultipler = EnemyTemplate.ReducedKnockback ? 0.05f : 0.5f;
-        knockbackMultipler *= _knockbackModifier;
-        _knockbackForce += direction * force * knockbackMultipler;
+        var knockbackMultiplier = EnemyTemplate.ReducedKnockback ? 0.05f : 0.5f;
+        knockbackMultiplier *= _knockbackModifier;
+        _knockbackForce += direction * force * knockbackMultiplier;
         _knockbackModifier = Mathf.Max(0.1f, _knockbackModifier * 0.7f);
     }
 

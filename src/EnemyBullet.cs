@@ -114,9 +114,7 @@ public class EnemyBullet : MonoBehaviour
         if (player == null)
             return;
 
-        var radius = _bulletTemplate.CollisionRadius;
-        
-        if (MathUtils.CircleInCircle(transform.position, radius, player.transform.position, player.BulletCollisionRadius))
+        if (MathUtils.CircleInCircle(transform.position, _bulletTemplate.CollisionRadius, player.transform.position, player.BulletCollisionRadius))
         {
             player.TryTakeDamage();
         }
@@ -132,7 +130,7 @@ public class EnemyBullet : MonoBehaviour
         _pool.Return(this);
     }
 
-    public void ChangeSpeed(float endingSpeed, float lerp)
+    public void ChangeSpeed(float endingSpeed, float lerpTime)
     {
         // The speed reached so far becomes the new start and the ramp restarts, so the speed
         // change carries on smoothly without a jump.
@@ -142,7 +140,7 @@ public class EnemyBullet : MonoBehaviour
         AliveTime = 0;
         _pulseSettings.StartingSpeed = currentSpeed;
         _pulseSettings.EndingSpeed = endingSpeed;
-        _pulseSettings.LerpSpeed = lerp;
+        _pulseSettings.LerpSpeed = lerpTime;
     }
 
     public void ChangeDirection(Vector2 newDirection)

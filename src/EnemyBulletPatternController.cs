@@ -48,22 +48,21 @@ public class EnemyBulletPatternController {
         _controllerState = ControllerState.Passive;
 
         _bulletPatterns.Clear();
-        foreach (BulletPatternTemplateSelector bulletSelector in _enemyTemplate.BulletPatternTemplateSelections) {
-            BulletPatternTemplate bulletPattern = bulletSelector.GetPattern(RunProfile.Current.Difficulty);
+        foreach (BulletPatternTemplateSelector patternSelector in _enemyTemplate.BulletPatternTemplateSelections) {
+            BulletPatternTemplate patternTemplate = patternSelector.GetPattern(RunProfile.Current.Difficulty);
 
-            if (bulletPattern != null) {
-                BulletPattern pattern = new BulletPattern(bulletPattern, this);
-                _bulletPatterns.Add(pattern);
+            if (patternTemplate != null) {
+                _bulletPatterns.Add(new BulletPattern(patternTemplate, this));
             }
         }
 
         _bulletEvents.Clear();
         // A selector with no event for this difficulty is skipped, as patterns are above.
-        foreach (BulletPatternEventSelector bulletEvent in _enemyTemplate.BulletEventTemplateSelections) {
-            BulletPatternEventTemplate bullet = bulletEvent.GetEvent(RunProfile.Current.Difficulty);
+        foreach (BulletPatternEventSelector eventSelector in _enemyTemplate.BulletEventTemplateSelections) {
+            BulletPatternEventTemplate bulletEvent = eventSelector.GetEvent(RunProfile.Current.Difficulty);
 
-            if (bullet != null) {
-                _bulletEvents.Add(bullet);
+            if (bulletEvent != null) {
+                _bulletEvents.Add(bulletEvent);
             }
         }
 
@@ -125,11 +124,9 @@ public class EnemyBulletPatternController {
         }
 
         if(_controllerState == ControllerState.Passive) {
-            float displayBuffer = _aggroRangeBuffer;
-
             // Distance is horizontal only; the buffer widens the ideal range by 0.5, e.g. range 4
             // counts as inner up to 4.5.
-            bool isInnerRange = (Mathf.Abs(Owner.transform.position.x - LevelManager.Current.PlayerPositionX.x) - displayBuffer) <= _enemyTemplate.IdealAggroRange;
+            bool isInnerRange = (Mathf.Abs(Owner.transform.position.x - LevelManager.Current.PlayerPositionX.x) - _aggroRangeBuffer) <= _enemyTemplate.IdealAggroRange;
 
             // Outside the range aggro still builds, scaled by OutOfRangeAggroMod; a mod of 0 means
             // it never builds out of range.
@@ -138,10 +135,10 @@ public class EnemyBulletPatternController {
             if (_aggroTimeRemaining < 0f) {
 
                 ObjectPool objectPool = ObjectPoolManager.GetPool(Game.Config.EnemyWarningParticles);
-                RepoolAfterDelay warningDelay = objectPool.Get<RepoolAfterDelay>();
-                warningDelay.transform.position = Owner.transform.position;
-                warningDelay.WakeFromPool(objectPool);
-                warningDelay.FollowTransform = Owner.transform;
+                RepoolAfterDelay warningParticles = objectPool.Get<RepoolAfterDelay>();
+                warningParticles.transform.position = Owner.transform.position;
+                warningParticles.WakeFromPool(objectPool);
+                warningParticles.FollowTransform = Owner.transform;
 
                 _controllerState = ControllerState.Warning;
                 _warningTimeRemaining = _enemyTemplate.DelayBeforeFiring;
@@ -280,10 +277,10 @@ public class EnemyBulletPatternController {
         for(int i = 0; i < knifeCount; i++) {
             // Copied per iteration so each callback captures its own angle rather than the final
             // one.
-            float clampedAngle = currentAngle;
+            float waveAngle = currentAngle;
             sakuyaSequence.AppendInterval(interval);
             sakuyaSequence.AppendCallback(() => {
-                SpawnSakuyaBullets(clampedAngle, bulletEvent.BulletTag, bulletEvent);
+                SpawnSakuyaBullets(waveAngle, bulletEvent.BulletTag, bulletEvent);
             });
             currentAngle += angleDelta;
         }

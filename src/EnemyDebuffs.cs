@@ -32,8 +32,8 @@ public class EnemyDebuffs {
     public bool IsPoisoned => _poisonDuration > 0f;
     #endregion
 
-    public EnemyDebuffs(Enemy Owner) {
-        _owner = Owner;
+    public EnemyDebuffs(Enemy owner) {
+        _owner = owner;
     }
 
     public void Reset() {
@@ -65,7 +65,7 @@ public class EnemyDebuffs {
 
                 int dmg = Mathf.RoundToInt(_burnDamage);
                 _owner.TryTakeDamage(dmg, Vector2.zero, 0.1f);
-                PlayerAbility.OnDealDamage?.Invoke(_owner.transform.position, Mathf.RoundToInt(dmg), false);
+                PlayerAbility.OnDealDamage?.Invoke(_owner.transform.position, dmg, false);
                 RunProfile.Current.StatisticsProfile.LogDamage(Game.Config.BurnDamageChip, dmg);
 
                 if (_burnTicks > 0) {
@@ -85,7 +85,7 @@ public class EnemyDebuffs {
                 int dmg = Mathf.RoundToInt(RunProfile.Current.UpgradeProfile.GetGlobalStat(Statistic.PoisonDamage));
 
                 _owner.TryTakeDamage(dmg, Vector2.zero, 0.1f);
-                PlayerAbility.OnDealDamage?.Invoke(_owner.transform.position, Mathf.RoundToInt(dmg), false);
+                PlayerAbility.OnDealDamage?.Invoke(_owner.transform.position, dmg, false);
                 RunProfile.Current.StatisticsProfile.LogDamage(Game.Config.PoisonDamageChip, dmg);
 
                 if (_poisonTicks > 0) {

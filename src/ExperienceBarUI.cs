@@ -32,7 +32,7 @@ public class ExperienceBarUI : MonoBehaviour
     /// <summary>
     /// While the shop is open, position checks stop so the shop keeps control of the bar.
     /// </summary>
-    private bool _isUprading;
+    private bool _isUpgrading;
 
     private float _startingY;
 
@@ -60,7 +60,7 @@ public class ExperienceBarUI : MonoBehaviour
 
     void Update()
     {
-        if (_isUprading)
+        if (_isUpgrading)
         {
             return;
         }
@@ -121,7 +121,7 @@ public class ExperienceBarUI : MonoBehaviour
 
     private void ShopOpen()
     {
-        _isUprading = true;
+        _isUpgrading = true;
 
         if (_forceShowOnShop)
         {
@@ -137,6 +137,6 @@ public class ExperienceBarUI : MonoBehaviour
     {
         // The bar is not moved back here; Update restores it on the next frame from the player's
         // height.
-        _isUprading = false;
+        _isUpgrading = false;
     }
 }

@@ -217,9 +217,9 @@ public class ExperienceItem : MonoBehaviour {
         // Bounces off the vertical bounds at ±15.5, losing half the speed.
         if (transform.position.y > 15.5f || transform.position.y < -15.5f) {
             _velocity.y *= -0.5f;
-            var clamp = transform.position;
-            clamp.y = Mathf.Clamp(clamp.y, -15.5f, 15.5f);
-            transform.position = clamp;
+            var clampedPosition = transform.position;
+            clampedPosition.y = Mathf.Clamp(clampedPosition.y, -15.5f, 15.5f);
+            transform.position = clampedPosition;
         }
     }
 
@@ -238,9 +238,9 @@ public class ExperienceItem : MonoBehaviour {
     /// Keeps this item registered in exactly one grid cell, or none when outside the grid.
     /// </summary>
     public void HandleGrid() {
-        var checkCell = GridPartition.GetCellFromWorld(transform.position);
+        var cell = GridPartition.GetCellFromWorld(transform.position);
 
-        if(checkCell == _currentCell) {
+        if(cell == _currentCell) {
             return;
         }
 
@@ -248,10 +248,10 @@ public class ExperienceItem : MonoBehaviour {
             _currentCell.PowerUpItems.Remove(this);
         }
 
-        _currentCell = checkCell;
+        _currentCell = cell;
 
         if(_currentCell != null) {
-            checkCell.PowerUpItems.Add(this);
+            cell.PowerUpItems.Add(this);
         }
     }
 }

@@ -22,7 +22,7 @@ public class ExperienceManager : MonoBehaviour
     [SerializeField] private ProgressBarUI _progressBar;
     [SerializeField] private TMP_Text _levelText;
 
-    private bool _isInLeveinglSequence = false;
+    private bool _isInLevelingSequence = false;
 
     /// <summary>
     /// Level-ups received since the upgrade screen last opened; while above zero the bar shows
@@ -90,7 +90,7 @@ public class ExperienceManager : MonoBehaviour
         _progressBar.SetHealthBar(RunProfile.Current.ExperienceProfile.ExperiencePercentage, false);
     }
 
-    private void LevelUp(int obj) {
+    private void LevelUp(int level) {
         if (LevelManager.Current.IsGameOver) return;
 
         // Counted before the sequence starts so a level-up during an already running sequence is
@@ -109,14 +109,14 @@ public class ExperienceManager : MonoBehaviour
     public void StartLevelSequence() {
         // The level-up effect plays for every level-up, even when a sequence is already running.
         var pool = ObjectPoolManager.GetPool(_levelUpPrefab);
-        var prefab = pool.Get<RepoolAfterDelay>();
-        prefab.WakeFromPool(pool);
-        prefab.transform.position = LevelManager.Current.PlayerPosition;
+        var levelUpEffect = pool.Get<RepoolAfterDelay>();
+        levelUpEffect.WakeFromPool(pool);
+        levelUpEffect.transform.position = LevelManager.Current.PlayerPosition;
 
         // Only the first pending level-up pauses play; later ones just add to _outstandingLevels.
-        if (_isInLeveinglSequence) return;
+        if (_isInLevelingSequence) return;
 
-        _isInLeveinglSequence = true;
+        _isInLevelingSequence = true;
 
         LevelManager.Current.Player.SetInvincible(2f);
 
@@ -162,7 +162,7 @@ public class ExperienceManager : MonoBehaviour
     }
 
     public void EndLevelSequence() {
-        _isInLeveinglSequence = false;
+        _isInLevelingSequence = false;
 
         if (IsMaxLevel) {
             // Reaching max level pulls every pickup still on the field to the player, since no new
@@ -205,13 +205,13 @@ public class ExperienceManager : MonoBehaviour
             if (_experienceItemPool.ActiveCount >= _maximumItems) {
                 var found = false;
 
-                foreach (var ei in _experienceItemPool.ActiveItems) {
-                    var experience = ei as ExperienceItem;
+                foreach (var activeItem in _experienceItemPool.ActiveItems) {
+                    var experience = activeItem as ExperienceItem;
                     if (!LevelManager.Current.IsPointInActiveArea(experience.transform.position, LevelManager.Current.BulletActiveArea)) {
-                        var existing = experience.Value;
+                        var existingValue = experience.Value;
                         experience.CleanUpAndPool();
 
-                        CreateItems(position, direction, existing + value);
+                        CreateItem(position, direction, existingValue + value);
                         found = true;
                         break;
                     }
@@ -220,17 +220,17 @@ public class ExperienceManager : MonoBehaviour
                 // If every pickup is in view, a random one absorbs the value so no experience is
                 // lost and the count stays at the cap.
                 if (!found) {
-                    var random = _experienceItemPool.ActiveItems.RandomElement() as ExperienceItem;
-                    random.AbsorbMaxSpawn(value);
+                    var randomItem = _experienceItemPool.ActiveItems.RandomElement() as ExperienceItem;
+                    randomItem.AbsorbMaxSpawn(value);
                 }
                 continue;
             }
 
-            CreateItems(position, direction, value);
+            CreateItem(position, direction, value);
         }
     }
 
-    private void CreateItems(Vector2 position, Vector2 direction, int value) {
+    private void CreateItem(Vector2 position, Vector2 direction, int value) {
         var experience = _experienceItemPool.Get<ExperienceItem>();
         // Spawn height is kept inside the level bounds with a margin of 1.
         experience.transform.position = LevelManager.Current.ConstrainPointInBoundsY(position, 1f);

@@ -24,9 +24,9 @@ public class ExtraSpawner : MonoBehaviour
         if (_nextSpawn < 0f) {
             // Difficulty index is clamped to the last entry so higher tiers reuse the final
             // values.
-            var freq = _frequency[Mathf.Min(_frequency.Length - 1, RunProfile.Current.Difficulty.BulletPatternIndex)];
+            var interval = _frequency[Mathf.Min(_frequency.Length - 1, RunProfile.Current.Difficulty.BulletPatternIndex)];
             // Adding instead of assigning keeps the schedule from drifting by the frame overshoot.
-            _nextSpawn += freq;
+            _nextSpawn += interval;
 
             var count = _count[Mathf.Min(_count.Length - 1, RunProfile.Current.Difficulty.BulletPatternIndex)];
             for (int i = 0; i < count; i++) {

@@ -136,19 +136,19 @@ public class GameConfigTemplate : ScriptableObject
     /// The lookup is built lazily on first use. A ChipType listed twice makes Add throw, and a type
     /// that is not listed throws KeyNotFoundException.
     /// </summary>
-    public ChipTypeString GetWeaponTriggerString(ChipType trigger)
+    public ChipTypeString GetChipTypeString(ChipType chipType)
     {
         if(_chipTypeStringLookUpDictionary == null)
         {
             Debug.Log("Creating WeaponTriggerString Look Up Dictionary");
             _chipTypeStringLookUpDictionary = new Dictionary<ChipType, ChipTypeString>();
-            foreach(ChipTypeString statString in _chipTypeStrings)
+            foreach(ChipTypeString chipTypeString in _chipTypeStrings)
             {
-                _chipTypeStringLookUpDictionary.Add(statString.ChipType, statString);
+                _chipTypeStringLookUpDictionary.Add(chipTypeString.ChipType, chipTypeString);
             }
         }
 
-        return _chipTypeStringLookUpDictionary[trigger];
+        return _chipTypeStringLookUpDictionary[chipType];
     }
 
     /// <summary>

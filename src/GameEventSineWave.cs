@@ -35,11 +35,10 @@ public class GameEventSineWave : MonoBehaviour
 
         _height = _positionY.RandomElement();
 
-        var waveTime =  _warningTime;
         var sequence = DOTween.Sequence();
         {
             sequence.AppendCallback(() => { FlyByWarning();});
-            sequence.AppendInterval(waveTime);
+            sequence.AppendInterval(_warningTime);
         }
 
         sequence.OnComplete(() => {

@@ -9,17 +9,17 @@ public class GameplayCamera : MonoBehaviour
     [SerializeField] private float _deadzoneX = 3f;
 
     private void LateUpdate() {
-        var position = LevelManager.Current.PlayerPosition;
+        var playerPosition = LevelManager.Current.PlayerPosition;
 
-        if (position.x < transform.position.x - _deadzoneX) {
+        if (playerPosition.x < transform.position.x - _deadzoneX) {
             var cameraPosition = transform.position;
             // Camera is placed so the player sits exactly on the deadzone edge, e.g. player x 10
             // with deadzone 3 moving left gives camera x 13.
-            cameraPosition.x = position.x + _deadzoneX;
+            cameraPosition.x = playerPosition.x + _deadzoneX;
             transform.position = cameraPosition;
-        } else if (position.x > transform.position.x + _deadzoneX) {
+        } else if (playerPosition.x > transform.position.x + _deadzoneX) {
             var cameraPosition = transform.position;
-            cameraPosition.x = position.x - _deadzoneX;
+            cameraPosition.x = playerPosition.x - _deadzoneX;
             transform.position = cameraPosition;
         }
     }

@@ -22,7 +22,7 @@ public class GridPartition : MonoBehaviour
     [HideInInspector]
     public Transform TrackEntity;
 
-    private readonly Vector2Int[] CardinalDirections = new Vector2Int[8]
+    private readonly Vector2Int[] NeighbourDirections = new Vector2Int[8]
     {
         new Vector2Int(0, 1),
         new Vector2Int(1, 1),
@@ -69,9 +69,9 @@ public class GridPartition : MonoBehaviour
             {
                 s_grid[x, y].NeighboursAndSelf.Add(s_grid[x, y]);
 
-                foreach (var directoin in CardinalDirections)
+                foreach (var direction in NeighbourDirections)
                 {
-                    var cell = GetCellOrNull(new Vector2Int(x + directoin.x, y + directoin.y));
+                    var cell = GetCellOrNull(new Vector2Int(x + direction.x, y + direction.y));
                     if (cell != null)
                     {
                         s_grid[x, y].NeighboursAndSelf.Add(cell);

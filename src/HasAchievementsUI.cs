@@ -20,15 +20,15 @@ public class HasAchievementsUI : MonoBehaviour
             return;
         }
 
-        foreach (var g in _targets)
+        foreach (var target in _targets)
         {
             if (_invert)
             {
-                g.SetActiveIfExists(!SteamAchievements.HasAchievements);
+                target.SetActiveIfExists(!SteamAchievements.HasAchievements);
             }
             else
             {
-                g.SetActiveIfExists(SteamAchievements.HasAchievements);
+                target.SetActiveIfExists(SteamAchievements.HasAchievements);
             }
         }
     }

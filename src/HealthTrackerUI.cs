@@ -42,7 +42,7 @@ public class HealthTrackerUI : MonoBehaviour
         RedrawHealthBar(profile.CurrentLives, profile.MaximumLives);
     }
 
-    private void TakeDamageFlash(int arg1, int arg2)
+    private void TakeDamageFlash(int currentLives, int maximumLives)
     {
         if (_splat != null)
         {
@@ -57,11 +57,11 @@ public class HealthTrackerUI : MonoBehaviour
 
     private void RedrawHealthBar(int current, int maximum)
     {
-        foreach (Transform t in transform)
+        foreach (Transform child in transform)
         {
             // Destroy is deferred to the end of the frame, so for one frame the old icons sit
             // beside the new ones.
-            Destroy(t.gameObject);
+            Destroy(child.gameObject);
         }
 
         // One icon per maximum life: with 3 of 5 lives, 3 healthy and 2 damaged icons; a maximum

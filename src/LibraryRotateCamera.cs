@@ -68,15 +68,13 @@ public class LibraryRotateCamera : MonoBehaviour
         // Tilt blends from start to end over _transitionTime seconds of stage time and then holds.
         // With the default 1080, 540 seconds gives the midpoint.
         ratio = Mathf.Clamp01(WaveManager.Instance.StageTime / (_transitionTime));
-        Quaternion rot = Quaternion.Euler(Mathf.Lerp(_startTiltOffset, _endingTiltOffset, ratio), rotation, 0);
-        transform.rotation = rot;
+        transform.rotation = Quaternion.Euler(Mathf.Lerp(_startTiltOffset, _endingTiltOffset, ratio), rotation, 0);
     }
 
     private void HandlePosition()
     {
         // Uses the same stage-time ratio as the tilt, so height and tilt change together.
         float ratio = Mathf.Clamp01(WaveManager.Instance.StageTime / (_transitionTime));
-        Vector3 position = Vector3.Lerp(_startOffset, _endingOffset, ratio);
-        transform.localPosition = position;
+        transform.localPosition = Vector3.Lerp(_startOffset, _endingOffset, ratio);
     }
 }

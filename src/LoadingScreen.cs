@@ -23,7 +23,7 @@ public class LoadingScreen : MonoBehaviour
 
     public static LoadingScreen Instance;
 
-    private bool _alreadyDoingStuff;
+    private bool _isTransitioning;
 
     private void Start()
     {
@@ -47,7 +47,7 @@ public class LoadingScreen : MonoBehaviour
     public void LoadScene(string sceneName)
     {
         // A load request during a transition is ignored with a warning.
-        if (_alreadyDoingStuff)
+        if (_isTransitioning)
         {
             Debug.LogWarning("Trying to load two scenes at once. Don't do this");
         }
@@ -59,7 +59,7 @@ public class LoadingScreen : MonoBehaviour
 
     private IEnumerator WaitForTransition(string sceneName)
     {
-        _alreadyDoingStuff = true;
+        _isTransitioning = true;
         _loadingInfo.SetActiveIfExists(active: false);
         if (_loadingBar != null)
         {
@@ -82,7 +82,7 @@ public class LoadingScreen : MonoBehaviour
         }
         _loadingInfo.SetActiveIfExists(active: false);
         PlayExitAnimation();
-        _alreadyDoingStuff = false;
+        _isTransitioning = false;
     }
 
     private void PlayIntoAnimation()

@@ -27,11 +27,11 @@ public class LocaleDropdownUI : MonoBehaviour
         int currentIndex = 0;
         for (int i = 0; i < _localeList.Length; i++)
         {
-            LocaleToString localeName = _localeList[i];
+            LocaleToString locale = _localeList[i];
 
-            var text = localeName.text;
+            var text = locale.text;
 
-            if (PlayerProfile.Current.Lang == localeName.code)
+            if (PlayerProfile.Current.Lang == locale.code)
             {
                 currentIndex = i;
             }

@@ -19,7 +19,7 @@ public class MusicPlayer : MonoBehaviour
 	public static MusicPlayer Instance { get; private set; }
 	
 	private int _currentIndex;
-	private float _nextTrack;
+	private float _timeUntilNextTrack;
 	
 	public AudioMixerSnapshot UnpausedSnapshot => _unpausedSnapshot;
 	public AudioMixerSnapshot PausedSnapshot => _pausedSnapshot;
@@ -60,10 +60,10 @@ public class MusicPlayer : MonoBehaviour
 	private void Update()
 	{
 		// Uses unscaled time so track changes still happen while the game is paused.
-		_nextTrack -= Time.unscaledDeltaTime;
+		_timeUntilNextTrack -= Time.unscaledDeltaTime;
 		// Only advances tracks when looping is off; with looping the single clip repeats on the
 		// AudioSource.
-		if (_nextTrack <= 0f && _clips.Length != 0 && !_loop)
+		if (_timeUntilNextTrack <= 0f && _clips.Length != 0 && !_loop)
 		{
 			_currentIndex++;
 			if (_currentIndex >= _clips.Length)
@@ -87,7 +87,7 @@ public class MusicPlayer : MonoBehaviour
 			Debug.Log("No music clips in Music Player");
 			_musicSource.Stop();
 			// MaxValue stops Update from trying to advance again.
-			_nextTrack = float.MaxValue;
+			_timeUntilNextTrack = float.MaxValue;
 			return;
 		}
 
@@ -104,7 +104,7 @@ public class MusicPlayer : MonoBehaviour
 		
 		_musicSource.clip = clip;
 		_musicSource.Play();
-		_nextTrack = clip.length;
+		_timeUntilNextTrack = clip.length;
 		_musicSource.loop = _loop;
 	}
 

@@ -301,7 +301,7 @@ public class PlayerAbilityBullet : PlayerAbility
             Enemy enemy = LevelManager.Current.GetNearestEnemyToPoint(origin, true);
             if (enemy != null)
             {
-                return (Vector2)(enemy.transform.position - transform.position).normalized;
+                return (enemy.transform.position - transform.position).normalized;
             }
             else
             {

@@ -9,7 +9,7 @@ using UnityEngine;
 /// </summary>
 public class PlayerAbilityOrbitProjectile
 {
-    public ParticleSystem ProjectilePrefab;
+    public ParticleSystem Particles;
     public float LifeTime;
     public float CleanUpTime;
     public Vector2 Direction;
@@ -67,7 +67,7 @@ public class PlayerAbilityOrbit : PlayerAbility
         // the same frame.
         if (p.CleanUpTime < 0)
         {
-            _projectilePool.Return(p.ProjectilePrefab);
+            _projectilePool.Return(p.Particles);
         }
         else
         {
@@ -82,12 +82,12 @@ public class PlayerAbilityOrbit : PlayerAbility
 
             if (p.LifeTime <= 0)
             {
-                p.ProjectilePrefab.Stop();
+                p.Particles.Stop();
                 return;
             }
             
             p.Direction = MathUtils.RotateVector2(p.Direction, p.Step * Time.deltaTime);
-            p.ProjectilePrefab.transform.position = (Vector3)((Vector2)transform.position + p.Direction * _orbitDistance);
+            p.Particles.transform.position = (Vector2)transform.position + p.Direction * _orbitDistance;
             
             TryDealDamage(p);
         }
@@ -129,14 +129,14 @@ public class PlayerAbilityOrbit : PlayerAbility
                 // can be refreshed before their lifetime runs out.
                 existingProjectile.LifeTime = Chip.GetStat(Statistic.Lifetime) + 0.1f;
                 existingProjectile.CleanUpTime = existingProjectile.LifeTime + 1;
-                existingProjectile.ProjectilePrefab.Play();
+                existingProjectile.Particles.Play();
                 existingProjectile.HitTargets.Clear();
             }
         }
         else
         {
             float bullets = Chip.GetStat(Statistic.Bullets);
-            Vector2 angle = MathUtils.RotateVector2(Vector3.right, _orbitStartingAngle * Mathf.Deg2Rad);
+            Vector2 direction = MathUtils.RotateVector2(Vector3.right, _orbitStartingAngle * Mathf.Deg2Rad);
             float orbitSpacing = _orbitSpacingAngle * Mathf.Deg2Rad;
             // A ProjectileSpeed of 1 spins at 25 degrees per second, clockwise before the facing
             // flip.
@@ -144,7 +144,7 @@ public class PlayerAbilityOrbit : PlayerAbility
 
             // Mirrors the start angle, the spacing and the spin direction when the player faces
             // left.
-            angle.x *= LevelManager.Current.Player.FacingDirection.x;
+            direction.x *= LevelManager.Current.Player.FacingDirection.x;
             orbitSpacing *= LevelManager.Current.Player.FacingDirection.x;
             movementPerSecond *= LevelManager.Current.Player.FacingDirection.x;
 
@@ -153,16 +153,16 @@ public class PlayerAbilityOrbit : PlayerAbility
             for (int i = 0; i < bullets; i++)
             {
                 PlayerAbilityOrbitProjectile orbitProjectile = new PlayerAbilityOrbitProjectile();
-                orbitProjectile.ProjectilePrefab = _projectilePool.Get<ParticleSystem>();
-                orbitProjectile.ProjectilePrefab.transform.localScale = Vector3.one * Chip.GetStat(Statistic.EffectSize);
-                orbitProjectile.ProjectilePrefab.gameObject.SetActive(true);
+                orbitProjectile.Particles = _projectilePool.Get<ParticleSystem>();
+                orbitProjectile.Particles.transform.localScale = Vector3.one * Chip.GetStat(Statistic.EffectSize);
+                orbitProjectile.Particles.gameObject.SetActive(true);
                 orbitProjectile.LifeTime = Chip.GetStat(Statistic.Lifetime) + (_isContinuous ? 0.1f : 0f);
                 orbitProjectile.CleanUpTime = orbitProjectile.LifeTime + 1;
-                orbitProjectile.Direction = angle;
+                orbitProjectile.Direction = direction;
                 orbitProjectile.Step = movementPerSecond;
                 _projectiles.Add(orbitProjectile);
             
-                angle = MathUtils.RotateVector2(angle, orbitSpacing);
+                direction = MathUtils.RotateVector2(direction, orbitSpacing);
             }
             
             if (Game.Config.SfxPlayerShot != null)
@@ -179,7 +179,7 @@ public class PlayerAbilityOrbit : PlayerAbility
     public void TryDealDamage(PlayerAbilityOrbitProjectile projectile)
     {
         int damage = Mathf.RoundToInt(Chip.GetStat(Statistic.Damage));
-        Vector2 explosionCenter = projectile.ProjectilePrefab.transform.position;
+        Vector2 explosionCenter = projectile.Particles.transform.position;
         float radius = Chip.GetStat(Statistic.EffectSize);
         float knockback = Chip.GetStat(Statistic.Knockback);
 
@@ -215,8 +215,8 @@ public class PlayerAbilityOrbit : PlayerAbility
                 // An enemy is recorded in HitTargets only when this call returns true. Otherwise
                 // the same projectile tries again on every frame it overlaps the enemy, and the
                 // tick cooldown passed in is what spaces those hits.
-                bool killed = enemy.TryTakeDamage(triggerDamage, explosionCenter, dewTickCooldown);
-                if (killed)
+                bool hit = enemy.TryTakeDamage(triggerDamage, explosionCenter, dewTickCooldown);
+                if (hit)
                 {
                     //Apply knockback away from explosion radius
                     Vector2 knockbackDirection = ((Vector2)enemy.transform.position - explosionCenter).normalized;
@@ -246,7 +246,7 @@ public class PlayerAbilityOrbit : PlayerAbility
             {
                 continue;
             }
-            Vector3 explosionCenter = projectile.ProjectilePrefab.transform.position;
+            Vector3 explosionCenter = projectile.Particles.transform.position;
         
             Gizmos.color = Color.green;
             // Draws the same radius as the damage check, which is half of EffectSize.

@@ -139,11 +139,11 @@ public class PlayerCursorUI : MonoBehaviour
         {
             // Raw keyboard axes count as mouse mode, with the digital Horizontal and Vertical
             // taken as keyboard input.
-            Vector2 joyMove = new Vector2(Input.GetAxisRaw("Horizontal"), Input.GetAxisRaw("Vertical"));
+            Vector2 keyboardMove = new Vector2(Input.GetAxisRaw("Horizontal"), Input.GetAxisRaw("Vertical"));
 
             Vector2 mouseMove = new Vector2(Input.GetAxis("Mouse X"), Input.GetAxis("Mouse Y"));
 
-            if (joyMove.magnitude > 0 || mouseMove.magnitude > 0 || Input.GetMouseButton(0) || Input.GetMouseButton(1))
+            if (keyboardMove.magnitude > 0 || mouseMove.magnitude > 0 || Input.GetMouseButton(0) || Input.GetMouseButton(1))
             {
                 CurrentControlMode = ControlMode.MouseControl;
                 OnControlModeChanged?.Invoke(CurrentControlMode);

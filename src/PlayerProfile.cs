@@ -118,38 +118,38 @@ public class PlayerProfile
 	{
 		// SaveProfile reads Current, which is already set here, so it does not recurse into
 		// LoadProfile.
-		if (!File.Exists(Application.persistentDataPath + "/profile.sav"))
+		if (!File.Exists(Application.persistentDataPath + "/" + SAVE_NAME))
 		{
 			_current = new PlayerProfile();
 			SaveProfile();
 			SetupPrefs();
 			return;
 		}
-		string text = File.ReadAllText(Application.persistentDataPath + "/profile.sav");
+		string json = File.ReadAllText(Application.persistentDataPath + "/" + SAVE_NAME);
 		try
 		{
 			// JsonUtility bypasses the private constructor, so defaults come from the file, not
 			// from it.
-			PlayerProfile playerProfile = JsonUtility.FromJson<PlayerProfile>(text);
-			Debug.LogFormat("Game Loaded ({0})\nData: {1}", Application.persistentDataPath + "/profile.sav", text);
+			PlayerProfile playerProfile = JsonUtility.FromJson<PlayerProfile>(json);
+			Debug.LogFormat("Game Loaded ({0})\nData: {1}", Application.persistentDataPath + "/" + SAVE_NAME, json);
 			_current = playerProfile;
 			_current.Migrate();
 			_current.TalentProfile.LoadTalentProfile();
 		}
 		catch (System.Exception e)
 		{
-			Debug.LogFormat("<color=#ff0000>Game failed to load ({0})</color>\nData: {1}\n{2}", Application.persistentDataPath + "/profile.sav", text, e);
+			Debug.LogFormat("<color=#ff0000>Game failed to load ({0})</color>\nData: {1}\n{2}", Application.persistentDataPath + "/" + SAVE_NAME, json, e);
 			// The unreadable save is kept aside, since the fresh profile's next save replaces it.
-			File.Copy(Application.persistentDataPath + "/profile.sav", Application.persistentDataPath + "/profile.sav.bak", true);
+			File.Copy(Application.persistentDataPath + "/" + SAVE_NAME, Application.persistentDataPath + "/" + SAVE_NAME + ".bak", true);
 			_current = new PlayerProfile();
 		}
 	}
 
 	public static bool SaveProfile()
 	{
-		string text = JsonUtility.ToJson(Current);
-		File.WriteAllText(Application.persistentDataPath + "/profile.sav", text);
-		Debug.LogFormat("Game Saved ({0})\nData: {1}", Application.persistentDataPath + "/profile.sav", text);
+		string json = JsonUtility.ToJson(Current);
+		File.WriteAllText(Application.persistentDataPath + "/" + SAVE_NAME, json);
+		Debug.LogFormat("Game Saved ({0})\nData: {1}", Application.persistentDataPath + "/" + SAVE_NAME, json);
 		return true;
 	}
 

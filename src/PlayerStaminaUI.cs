@@ -52,11 +52,11 @@ public class PlayerStaminaUI : MonoBehaviour
         _readyDelay = 0f;
     }
 
-    private void OnStaminaAdjustment(float t)
+    private void OnStaminaAdjustment(float staminaPercent)
     {
-        _progressBar.SetHealthBar(t, instant: false);
+        _progressBar.SetHealthBar(staminaPercent, instant: false);
         // At the default threshold of 0.25, a value of exactly 0.25 already counts as warning.
-        _isWarning = t <= _warningThreshold;
+        _isWarning = staminaPercent <= _warningThreshold;
         CheckColours();
     }
 

@@ -27,29 +27,28 @@ public class ResolutionSettingsUI : MonoBehaviour
 
         List<string> resOptions = new List<string>();
 
-        int setIndex = 0;
+        int index = 0;
 
-        int foundIndex = 0;
+        int currentIndex = 0;
 
         foreach (Resolution r in _resolutions)
         {
-            string text = r.width.ToString() + "x" + r.height.ToString();
-            resOptions.Add(text);
+            resOptions.Add(r.width.ToString() + "x" + r.height.ToString());
 
             // Only an exact match is selected; otherwise the first entry shows, though the screen
             // keeps its current size.
             if (r.width == Screen.width && r.height == Screen.height)
             {
-                foundIndex = setIndex;
+                currentIndex = index;
             }
 
-            setIndex++;
+            index++;
         }
 
         _resolutionDropdown.ClearOptions();
         _resolutionDropdown.AddOptions(resOptions);
 
-        _resolutionDropdown.value = foundIndex;
+        _resolutionDropdown.value = currentIndex;
         _resolutionDropdown.RefreshShownValue();
 
         _setup = true;

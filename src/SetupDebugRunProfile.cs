@@ -33,9 +33,9 @@ public class SetupDebugRunProfile : MonoBehaviour
             cards = cards.Where(x => x.ChipType == ChipType.SpellCard).ToList();
 
             // A forced weapon wins over the random spell card.
-            ChipTemplate port = _forceStartingWeapon != null ? _forceStartingWeapon : cards.RandomElement();
+            ChipTemplate startingWeapon = _forceStartingWeapon != null ? _forceStartingWeapon : cards.RandomElement();
 
-            RunProfile.StartRun(_difficultyTemplate, _characterTemplate, _stageTemplate, port, true);
+            RunProfile.StartRun(_difficultyTemplate, _characterTemplate, _stageTemplate, startingWeapon, true);
         }
     }
 

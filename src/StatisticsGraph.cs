@@ -43,8 +43,7 @@ public class StatisticsGraph : MonoBehaviour
 
     public void GenerateGraph()
     {
-        StatisticsProfile statisticsProfile = RunProfile.Current.StatisticsProfile;
-        GenerateGraph(statisticsProfile.UsedChipTemplates);
+        GenerateGraph(RunProfile.Current.StatisticsProfile.UsedChipTemplates);
     }
 
     public void GenerateGraph(List<ChipTemplate> whiteList)
@@ -58,7 +57,7 @@ public class StatisticsGraph : MonoBehaviour
         _lines.Clear();
         _camera.SetActiveIfExists(active: true);
         Vector3 origin = base.transform.position - _dimensions * 0.5f;
-        Dictionary<ChipTemplate, List<Vector3>> dictionary = new Dictionary<ChipTemplate, List<Vector3>>();
+        Dictionary<ChipTemplate, List<Vector3>> linePoints = new Dictionary<ChipTemplate, List<Vector3>>();
         foreach (KeyValuePair<int, Dictionary<ChipTemplate, int>> loggedDamage in statisticsProfile.LoggedDamage)
         {
             // The step equal to MaximumTimeSteps is skipped.
@@ -66,55 +65,54 @@ public class StatisticsGraph : MonoBehaviour
             {
                 continue;
             }
-            foreach (KeyValuePair<ChipTemplate, int> item in loggedDamage.Value)
+            foreach (KeyValuePair<ChipTemplate, int> chipDamage in loggedDamage.Value)
             {
                 Vector3 point = new Vector3(0f, 0f, 0f);
                 if (statisticsProfile.MaximumTimeSteps >= 2)
                 {
                     // X spreads steps 0 to MaximumTimeSteps-1 across the width: with 11 steps,
                     // step 5 sits at half the width.
-                    point.x = (float)loggedDamage.Key / (float)(statisticsProfile.MaximumTimeSteps - 1) * _dimensions.x;
+                    point.x = (float)loggedDamage.Key / (statisticsProfile.MaximumTimeSteps - 1) * _dimensions.x;
                 }
-                if (!dictionary.ContainsKey(item.Key))
+                if (!linePoints.ContainsKey(chipDamage.Key))
                 {
                     // An ability does not start a line until it has dealt nonzero damage.
-                    if (item.Value == 0)
+                    if (chipDamage.Value == 0)
                     {
                         continue;
                     }
-                    dictionary[item.Key] = new List<Vector3>();
+                    linePoints[chipDamage.Key] = new List<Vector3>();
                     // A new line starts at zero height on the previous step so it rises from the
                     // baseline instead of appearing mid-air.
                     if (loggedDamage.Key == 1)
                     {
-                        dictionary[item.Key].Add(origin);
+                        linePoints[chipDamage.Key].Add(origin);
                     }
                     else if (loggedDamage.Key > 1)
                     {
-                        float previousX = ((float)loggedDamage.Key - 1f) / (float)(statisticsProfile.MaximumTimeSteps - 1) * _dimensions.x;
-                        dictionary[item.Key].Add(origin + new Vector3(previousX, 0f, 0f));
+                        float previousX = ((float)loggedDamage.Key - 1f) / (statisticsProfile.MaximumTimeSteps - 1) * _dimensions.x;
+                        linePoints[chipDamage.Key].Add(origin + new Vector3(previousX, 0f, 0f));
                     }
                 }
                 if (statisticsProfile.MaximumTimeSteps != 0)
                 {
                     // Y is damage as a share of MaximumDamage, so the highest value reaches the
                     // full height.
-                    point.y = (float)item.Value / (float)statisticsProfile.MaximumDamage * _dimensions.y;
+                    point.y = (float)chipDamage.Value / statisticsProfile.MaximumDamage * _dimensions.y;
                 }
-                dictionary[item.Key].Add(origin + point);
+                linePoints[chipDamage.Key].Add(origin + point);
             }
         }
-        foreach (KeyValuePair<ChipTemplate, List<Vector3>> item2 in dictionary)
+        foreach (KeyValuePair<ChipTemplate, List<Vector3>> chipPoints in linePoints)
         {
             LineRenderer lineRenderer = Object.Instantiate(_lineRenderer, base.transform);
-            int count = dictionary[item2.Key].Count;
-            lineRenderer.positionCount = count;
-            lineRenderer.SetPositions(dictionary[item2.Key].ToArray());
+            lineRenderer.positionCount = linePoints[chipPoints.Key].Count;
+            lineRenderer.SetPositions(linePoints[chipPoints.Key].ToArray());
             if (_colors != null)
             {
                 // Abilities not in the whitelist are drawn in the inactive colour on the lower
                 // sorting order, behind highlighted ones.
-                if (!whiteList.Contains(item2.Key))
+                if (!whiteList.Contains(chipPoints.Key))
                 {
                     lineRenderer.startColor = _inactiveColor;
                     lineRenderer.endColor = _inactiveColor;
@@ -122,7 +120,7 @@ public class StatisticsGraph : MonoBehaviour
                 }
                 else
                 {
-                    Color color = item2.Key.GraphColor;
+                    Color color = chipPoints.Key.GraphColor;
                     // The colour is converted to linear space before it is given to the line.
                     color = color.linear;
                     lineRenderer.startColor = color;

@@ -30,12 +30,12 @@ public class StatisticsProfile
 	{
 		// Steps are 15-second buckets numbered from 1: stage time 0–14.9 is step 1, 15–29.9 is
 		// step 2.
-		int num = Mathf.FloorToInt(WaveManager.Instance.StageTime / 15f) + 1;
+		int step = Mathf.FloorToInt(WaveManager.Instance.StageTime / StepInterval) + 1;
 		// When time has advanced past earlier unseen steps, those gaps are filled with zero
 		// entries for each known weapon so chart rows stay aligned.
-		if (MaximumTimeSteps - 1 != num)
+		if (MaximumTimeSteps - 1 != step)
 		{
-			for (int i = MaximumTimeSteps + 1; i < num; i++)
+			for (int i = MaximumTimeSteps + 1; i < step; i++)
 			{
 				if (!LoggedDamage.ContainsKey(i))
 				{
@@ -48,30 +48,30 @@ public class StatisticsProfile
 				}
 			}
 		}
-		MaximumTimeSteps = Mathf.Max(MaximumTimeSteps, num);
-		if (!LoggedDamage.ContainsKey(num))
+		MaximumTimeSteps = Mathf.Max(MaximumTimeSteps, step);
+		if (!LoggedDamage.ContainsKey(step))
 		{
-			LoggedDamage.Add(num, new Dictionary<ChipTemplate, int>());
+			LoggedDamage.Add(step, new Dictionary<ChipTemplate, int>());
 		}
-		Dictionary<ChipTemplate, int> dictionary = LoggedDamage[num];
-		if (!LoggedDamage[num].ContainsKey(chipTemplate))
+		Dictionary<ChipTemplate, int> stepDamage = LoggedDamage[step];
+		if (!LoggedDamage[step].ContainsKey(chipTemplate))
 		{
-			dictionary.Add(chipTemplate, damage);
+			stepDamage.Add(chipTemplate, damage);
 		}
 		else
 		{
-			dictionary[chipTemplate] += damage;
+			stepDamage[chipTemplate] += damage;
 		}
 		// Every weapon gets an entry in the current step, zero if it dealt no damage here.
-		foreach (ChipTemplate usedChipTemplate2 in UsedChipTemplates)
+		foreach (ChipTemplate usedChipTemplate in UsedChipTemplates)
 		{
-			if (!LoggedDamage[num].ContainsKey(usedChipTemplate2))
+			if (!LoggedDamage[step].ContainsKey(usedChipTemplate))
 			{
-				dictionary.Add(usedChipTemplate2, 0);
+				stepDamage.Add(usedChipTemplate, 0);
 			}
 		}
 		// Tracks the largest single step total for any weapon, used to scale the summary.
-		MaximumDamage = Mathf.Max(MaximumDamage, dictionary[chipTemplate]);
+		MaximumDamage = Mathf.Max(MaximumDamage, stepDamage[chipTemplate]);
 		if (!UsedChipTemplates.Contains(chipTemplate))
 		{
 			UsedChipTemplates.Add(chipTemplate);
@@ -83,36 +83,36 @@ public class StatisticsProfile
 	/// </summary>
 	public override string ToString()
 	{
-		List<string> list = new List<string>();
-		list.Add($"KO'd fairys (they're okay now): {DefeatedEnemies}");
-		string text = "";
-		foreach (KeyValuePair<int, Dictionary<ChipTemplate, int>> item3 in LoggedDamage)
+		List<string> lines = new List<string>();
+		lines.Add($"KO'd fairys (they're okay now): {DefeatedEnemies}");
+		string header = "";
+		foreach (KeyValuePair<int, Dictionary<ChipTemplate, int>> step in LoggedDamage)
 		{
-			text = text + "\t" + (item3.Key * 15).ToString();
+			header = header + "\t" + (step.Key * 15).ToString();
 		}
-		list.Add(text);
+		lines.Add(header);
 		foreach (ChipTemplate usedChipTemplate in UsedChipTemplates)
 		{
-			string text2 = Game.LangConfig.GetLocalisedString(usedChipTemplate.DisplayName);
-			foreach (KeyValuePair<int, Dictionary<ChipTemplate, int>> item4 in LoggedDamage)
+			string row = Game.LangConfig.GetLocalisedString(usedChipTemplate.DisplayName);
+			foreach (KeyValuePair<int, Dictionary<ChipTemplate, int>> step in LoggedDamage)
 			{
-				int num = 0;
-				foreach (KeyValuePair<ChipTemplate, int> item5 in item4.Value)
+				int damage = 0;
+				foreach (KeyValuePair<ChipTemplate, int> chipDamage in step.Value)
 				{
-					if (item5.Key == usedChipTemplate)
+					if (chipDamage.Key == usedChipTemplate)
 					{
-						num = item5.Value;
+						damage = chipDamage.Value;
 					}
 				}
-				text2 = text2 + "\t" + num;
+				row = row + "\t" + damage;
 			}
-			list.Add(text2);
+			lines.Add(row);
 		}
-		string text3 = "";
-		foreach (string item6 in list)
+		string result = "";
+		foreach (string line in lines)
 		{
-			text3 = text3 + item6 + "\n";
+			result = result + line + "\n";
 		}
-		return text3;
+		return result;
 	}
 }

@@ -68,9 +68,8 @@ public class SteamAchievements : MonoBehaviour
 
 		if (!_requestedStats)
 		{
-			bool success = SteamUserStats.RequestCurrentStats();
 			// Keeps retrying every frame until the request is accepted.
-			_requestedStats = success;
+			_requestedStats = SteamUserStats.RequestCurrentStats();
 		}
 
 		// Nothing is written until the stats have been received, so cached values never overwrite
@@ -196,9 +195,9 @@ public class SteamAchievements : MonoBehaviour
 			return;
 		}
 
-		var dt = RunProfile.Current.StartDateTime;
+		var startDateTime = RunProfile.Current.StartDateTime;
 		// DayOfWeek counts from Sunday as 0, so the id runs from cheevoDay0 to cheevoDay6.
-		int day = (int)dt.DayOfWeek;
+		int day = (int)startDateTime.DayOfWeek;
 
 		UnlockAchievement(string.Format("cheevoDay{0}", day));
 	}

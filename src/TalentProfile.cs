@@ -27,41 +27,40 @@ public class TalentProfile
 	{
 		TalentTreeTemplate patchyTalentTree = Game.Config.PatchyTalentTree;
 		// Mismatched lists are truncated to the shorter length rather than rejected.
-		int num = Mathf.Min(TalentIds.Count, TalentLevels.Count);
+		int count = Mathf.Min(TalentIds.Count, TalentLevels.Count);
 		if (TalentIds.Count != TalentLevels.Count)
 		{
 			Debug.LogError("Talents: Number of talents and levels in save do not match.");
 		}
-		if (num == 0)
+		if (count == 0)
 		{
 			Debug.Log("Talents: Talent progress is apparently zero. Hopefully this is correct.");
 		}
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < count; i++)
 		{
-			string text = TalentIds[i];
-			bool flag = false;
+			string talentId = TalentIds[i];
+			bool found = false;
 			foreach (TalentTreeTier tier in patchyTalentTree.Tiers)
 			{
 				foreach (TalentTemplate talent in tier.Talents)
 				{
 					// Duplicate ids in the save are ignored after the first, and levels are
 					// clamped to the talent's maximum.
-					if (talent.UniqueSaveId == text && !_talentLevelsDict.ContainsKey(talent))
+					if (talent.UniqueSaveId == talentId && !_talentLevelsDict.ContainsKey(talent))
 					{
-						int value = Mathf.Clamp(TalentLevels[i], 0, talent.MaxLevel);
-						_talentLevelsDict[talent] = value;
-						flag = true;
+						_talentLevelsDict[talent] = Mathf.Clamp(TalentLevels[i], 0, talent.MaxLevel);
+						found = true;
 						break;
 					}
 				}
-				if (flag)
+				if (found)
 				{
 					break;
 				}
 			}
-			if (!flag)
+			if (!found)
 			{
-				Debug.LogError("Talents: Did not find talent id for " + text);
+				Debug.LogError("Talents: Did not find talent id for " + talentId);
 			}
 		}
 		CheckTags();
@@ -157,17 +156,17 @@ public class TalentProfile
 	/// </summary>
 	public void RefundTalents()
 	{
-		int num = 0;
+		int refund = 0;
 		foreach (KeyValuePair<TalentTemplate, int> item in _talentLevelsDict)
 		{
-			for (int num2 = item.Value - 1; num2 >= 0; num2--)
+			for (int level = item.Value - 1; level >= 0; level--)
 			{
-				num += item.Key.Cost[num2];
-				Debug.Log($"{item.Key.TalentDesc} refund level {num2} for {item.Key.Cost[num2]}");
+				refund += item.Key.Cost[level];
+				Debug.Log($"{item.Key.TalentDesc} refund level {level} for {item.Key.Cost[level]}");
 			}
 		}
-		Debug.Log($"Refund gold: {num}");
-		PlayerProfile.Current.Gold.Adjust(num);
+		Debug.Log($"Refund gold: {refund}");
+		PlayerProfile.Current.Gold.Adjust(refund);
 		TalentIds.Clear();
 		TalentLevels.Clear();
 		_talentLevelsDict.Clear();
@@ -208,11 +207,11 @@ public class TalentProfile
 
 	public override string ToString()
 	{
-		string text = "";
+		string entries = "";
 		foreach (KeyValuePair<TalentTemplate, int> item in _talentLevelsDict)
 		{
-			text += $"{item.Key.UniqueSaveId}: {item.Value}";
+			entries += $"{item.Key.UniqueSaveId}: {item.Value}";
 		}
-		return "Talents:\n" + text;
+		return "Talents:\n" + entries;
 	}
 }

@@ -159,15 +159,15 @@ public class TitleScreen : MonoBehaviour
             return;
         }
 
-        foreach (var difficultyTemplate in _difficultySelection)
+        foreach (var selection in _difficultySelection)
         {
-            if (difficultyTemplate.Key == template)
+            if (selection.Key == template)
             {
-                difficultyTemplate.Value.Select();
+                selection.Value.Select();
             }
             else
             {
-                difficultyTemplate.Value.Deselect();
+                selection.Value.Deselect();
             }
         }
         
@@ -181,15 +181,15 @@ public class TitleScreen : MonoBehaviour
             return;
         }
         
-        foreach (var chipTemplate in _abilitySelection)
+        foreach (var selection in _abilitySelection)
         {
-            if (chipTemplate.Key == abilityTemplate)
+            if (selection.Key == abilityTemplate)
             {
-                chipTemplate.Value.Select();
+                selection.Value.Select();
             }
             else
             {
-                chipTemplate.Value.Deselect();
+                selection.Value.Deselect();
             }
         }
         
@@ -209,9 +209,9 @@ public class TitleScreen : MonoBehaviour
             _spellWeekDay = (int)DayOfWeek.Saturday;
         }
 
-        if (_spellWeekDay > 6)
+        if (_spellWeekDay > (int)DayOfWeek.Saturday)
         {
-            _spellWeekDay = 0;
+            _spellWeekDay = (int)DayOfWeek.Sunday;
         }
         
         _bookMarks.SetBookmarks(_spellWeekDay);

@@ -89,8 +89,7 @@ public class UpgradeHexGrid : MonoBehaviour
         if (!HexGrid.IsPointOnGrid(hex))
             return null;
 
-        var chips = RunProfile.Current.UpgradeProfile.InstalledChips;
-        foreach (var chip in chips)
+        foreach (var chip in RunProfile.Current.UpgradeProfile.InstalledChips)
         {
             var chipOrigin = chip.Origin;
             foreach (var offset in chip.ComponentOffsets)
@@ -134,9 +133,9 @@ public class UpgradeHexGrid : MonoBehaviour
 
     public void DehighlightAllTiles()
     {
-        foreach (var tile in _hexToHighlight)
+        foreach (var entry in _hexToHighlight)
         {
-            tile.Value.Dehighlight();
+            entry.Value.Dehighlight();
         }
     }
 
@@ -265,9 +264,9 @@ public class UpgradeHexGrid : MonoBehaviour
     {
         List<HexCoord> freeTiles = new List<HexCoord>();
 
-        foreach (var coord in chip.ComponentOffsets)
+        foreach (var offset in chip.ComponentOffsets)
         {
-            var realHex = chip.Origin + coord;
+            var realHex = chip.Origin + offset;
 
             foreach (var neighbor in realHex.Neighbors())
             {
@@ -289,16 +288,16 @@ public class UpgradeHexGrid : MonoBehaviour
     /// True only when a shared statistic's level 0 bonus on the dragged chip points the useful way:
     /// positive, or negative when NegativeIsBetter.
     /// </summary>
-    bool StatsInCommon(ChipTemplate chipTemplate, ChipTemplate draggedTemplate)
+    bool StatsInCommon(ChipTemplate installedTemplate, ChipTemplate draggedTemplate)
     {
-        foreach (var chip in chipTemplate.StartingStats)
+        foreach (var installedStat in installedTemplate.StartingStats)
         {
-            foreach (var dragged in draggedTemplate.StartingStats)
+            foreach (var draggedStat in draggedTemplate.StartingStats)
             {
-                if (chip.Statistic == dragged.Statistic)
+                if (installedStat.Statistic == draggedStat.Statistic)
                 {
-                    StatisticTemplate statisticToCheck = Game.Config.GetStatisticTemplate(dragged.Statistic);
-                    float draggedBonus = dragged.GetBonusByLevel(0);
+                    StatisticTemplate statisticToCheck = Game.Config.GetStatisticTemplate(draggedStat.Statistic);
+                    float draggedBonus = draggedStat.GetBonusByLevel(0);
 
                     if (!statisticToCheck.NegativeIsBetter && draggedBonus > 0)
                     {

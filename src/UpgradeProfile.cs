@@ -87,7 +87,7 @@ public class UpgradeProfile
     {
 
         //Sync up connections
-        Dictionary<HexCoord, Chip> componentBlueprints = new Dictionary<HexCoord, Chip>();
+        Dictionary<HexCoord, Chip> chipByCell = new Dictionary<HexCoord, Chip>();
         foreach(Chip chip in InstalledChips)
         {
             chip.ConnectedChips.Clear();
@@ -96,24 +96,24 @@ public class UpgradeProfile
                 HexCoord componentCoord = chip.Origin + offset;
                 // Dictionary.Add throws if two chips claim the same cell, so overlapping
                 // placements must be rejected before reaching here.
-                componentBlueprints.Add(componentCoord, chip);
+                chipByCell.Add(componentCoord, chip);
             }
         }
 
-        foreach(KeyValuePair<HexCoord, Chip> pair in componentBlueprints)
+        foreach(KeyValuePair<HexCoord, Chip> pair in chipByCell)
         {
             Chip chipA = pair.Value;
             foreach(HexCoord neighbor in pair.Key.Neighbors())
             {
-                if(componentBlueprints.ContainsKey(neighbor))
+                if(chipByCell.ContainsKey(neighbor))
                 {
-                    Chip chipB = componentBlueprints[neighbor];
+                    Chip chipB = chipByCell[neighbor];
                     // Cells of the same chip are neighbours of each other; skipping chipB == chipA
                     // stops a chip linking to itself, and the Contains check stops duplicates when
                     // several cells touch.
                     if(chipB != chipA && !chipA.ConnectedChips.Contains(chipB))
                     {
-                        chipA.ConnectedChips.Add(componentBlueprints[neighbor]);
+                        chipA.ConnectedChips.Add(chipByCell[neighbor]);
                     }
                 }
             }
@@ -234,11 +234,11 @@ public class UpgradeProfile
                     allowedStatistics.Add(bonus.Statistic);
                 }
 
-                foreach(KeyValuePair<Statistic, float> kvp in GlobalStats)
+                foreach(KeyValuePair<Statistic, float> globalStat in GlobalStats)
                 {
-                    if(allowedStatistics.Contains(kvp.Key))
+                    if(allowedStatistics.Contains(globalStat.Key))
                     {
-                        AddOrCreateStat(ref chip.ProvidedStats, kvp.Key, kvp.Value);
+                        AddOrCreateStat(ref chip.ProvidedStats, globalStat.Key, globalStat.Value);
                     }
                 }
 
@@ -288,12 +288,12 @@ public class UpgradeProfile
                 float value = bonus.GetBonusByLevel(chip.Level);
                 if(chip.ProvidedStats.ContainsKey(bonus.Statistic))
                 {
-                    float otherBonus = chip.ProvidedStats[bonus.Statistic];
+                    float providedBonus = chip.ProvidedStats[bonus.Statistic];
                     if(template.NeighouringChipsAddAsPercentage)
                     {
-                        value *= 1.0f + otherBonus;
+                        value *= 1.0f + providedBonus;
                     }else{
-                        value += otherBonus;
+                        value += providedBonus;
                     }
                 }
                 // Add is safe only because Stats was cleared above and each StartingStats entry
@@ -360,7 +360,7 @@ public class UpgradeProfile
         // When a maximum changes, the current value moves by the same amount. For example, 3/5
         // lives with a maximum raised to 6 becomes 4/6. A lowered maximum can push the current
         // value to zero or below.
-        bool invokeLivesChangeOnSizeUp = false;
+        bool livesOrBombsChanged = false;
         // The cast truncates toward zero, so 2.9 becomes 2.
         int newMaximumLives = (int)GetGlobalStat(Statistic.GlobalLives);
         int deltaLives = newMaximumLives - MaximumLives;
@@ -368,7 +368,7 @@ public class UpgradeProfile
         {
             MaximumLives = newMaximumLives;
             CurrentLives += deltaLives;
-            invokeLivesChangeOnSizeUp = true;
+            livesOrBombsChanged = true;
         }
         int newMaximumBombs = (int)GetGlobalStat(Statistic.GlobalBombs);
         int deltaBombs = newMaximumBombs - MaximumBombs;
@@ -376,10 +376,10 @@ public class UpgradeProfile
         {
             MaximumBombs = newMaximumBombs;
             CurrentBombs += deltaBombs;
-            invokeLivesChangeOnSizeUp = true;
+            livesOrBombsChanged = true;
         }
 
-        if(invokeLivesChangeOnSizeUp)
+        if(livesOrBombsChanged)
         {
             OnLivesOrBombsAdjusted?.Invoke(this);
         }
@@ -499,7 +499,7 @@ public class UpgradeProfile
     /// <summary>
     /// Not clamped at zero, so bombs can go negative.
     /// </summary>
-    public void SubtrackBombs()
+    public void SubtractBombs()
     {
         CurrentBombs -= 1;
         OnLivesOrBombsAdjusted?.Invoke(this);

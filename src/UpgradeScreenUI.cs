@@ -45,7 +45,7 @@ public class UpgradeScreenUI : MonoBehaviour
     /// Maps every placed chip to its view so neighbour pulses and lock-in can find the card; a chip
     /// without an entry here throws a KeyNotFoundException when looked up.
     /// </summary>
-    private Dictionary<Chip, CardView> _cardToViewDict = new Dictionary<Chip, CardView>();
+    private Dictionary<Chip, CardView> _chipToViewDict = new Dictionary<Chip, CardView>();
 
     /// <summary>
     /// Rebuilds views for chips already in the profile; chips not yet locked are dropped back onto
@@ -63,7 +63,7 @@ public class UpgradeScreenUI : MonoBehaviour
                 card.DropUnlockedAtCell(true);
             }
 
-            _cardToViewDict.Add(chip, card);
+            _chipToViewDict.Add(chip, card);
         }
         
     }
@@ -97,12 +97,12 @@ public class UpgradeScreenUI : MonoBehaviour
     /// </summary>
     private IEnumerator RepopulateShop()
     {
-        var baseSize = 5;
-        var templates = CardUtils.GetUpgradeTemplates(baseSize);
+        var offerCount = 5;
+        var templates = CardUtils.GetUpgradeTemplates(offerCount);
 
         // The offer can be shorter than five after pool filtering, so the real count drives the
         // rest.
-        baseSize = templates.Count;
+        offerCount = templates.Count;
         foreach (Transform child in _elementContainer)
         {
             Destroy(child.gameObject);
@@ -116,7 +116,7 @@ public class UpgradeScreenUI : MonoBehaviour
         
         // With nothing to offer, the screen closes at once and hands control back rather than
         // waiting for a pick.
-        if (baseSize == 0)
+        if (offerCount == 0)
         {
             GameObjectUtils.SetActiveIfExists(this, false);
             _callback?.Invoke();
@@ -179,9 +179,9 @@ public class UpgradeScreenUI : MonoBehaviour
         _acceptButton.interactable = false;
     }
 
-    public void HighlightApplicableTiles(Chip card)
+    public void HighlightApplicableTiles(Chip chip)
     {
-        _grid.HighlightApplicableTiles(card);
+        _grid.HighlightApplicableTiles(chip);
     }
 
     public void DehighlightTiles()
@@ -203,9 +203,7 @@ public class UpgradeScreenUI : MonoBehaviour
         _acceptButton.interactable = true;
         _acceptButton.clickInteractable = true;
         
-        var chip = view.Chip;
-
-        VibrateUpgrades(chip);
+        VibrateUpgrades(view.Chip);
     }
 
     /// <summary>
@@ -215,19 +213,19 @@ public class UpgradeScreenUI : MonoBehaviour
     /// </summary>
     private void VibrateUpgrades(Chip chip)
     {
-        var vibrheling = new List<Chip>();
+        var pulseSources = new List<Chip>();
         var delay = 0.0f;
         if (chip.ChipTemplate.LevelBonus > 0)
         {
             delay = 0.125f / 2;
             foreach (var neighborCoords in chip.Origin.Neighbors())
             {
-                var value = _grid.GetContent(neighborCoords);
+                var neighbour = _grid.GetContent(neighborCoords);
                 // A chip over several tiles is among its own origin's neighbours; it is not in the
                 // dictionary yet.
-                if (value != null && value != chip)
+                if (neighbour != null && neighbour != chip)
                 {
-                    var card = _cardToViewDict[value];
+                    var card = _chipToViewDict[neighbour];
                     
                     // Killing tweens and resetting scale first stops repeated punches from
                     // compounding the size.
@@ -237,28 +235,28 @@ public class UpgradeScreenUI : MonoBehaviour
                     // paused behind the screen.
                     card.transform.DOPunchScale(Vector3.one * 0.125f, 0.125f).SetUpdate(true);
 
-                    if (value.ChipTemplate.ChipType == ChipType.Modifier &&
-                        value.ChipTemplate.LevelBonus == 0)
+                    if (neighbour.ChipTemplate.ChipType == ChipType.Modifier &&
+                        neighbour.ChipTemplate.LevelBonus == 0)
                     {
-                        vibrheling.Add(value);
+                        pulseSources.Add(neighbour);
                     }
                 }
             }
         }
         else
         {
-            vibrheling.Add(chip);
+            pulseSources.Add(chip);
         }
         
-        foreach (var chipToVibrate in vibrheling)
+        foreach (var chipToVibrate in pulseSources)
         {
             foreach (var neighborCoords in chipToVibrate.Origin.Neighbors())
             {
-                var value = _grid.GetContent(neighborCoords);
-                if (value != null && chip != value &&
-                    !vibrheling.Contains(value) && _grid.DoChipsProvideBonuses(value, chipToVibrate))
+                var neighbour = _grid.GetContent(neighborCoords);
+                if (neighbour != null && chip != neighbour &&
+                    !pulseSources.Contains(neighbour) && _grid.DoChipsProvideBonuses(neighbour, chipToVibrate))
                 {
-                    var card = _cardToViewDict[value];
+                    var card = _chipToViewDict[neighbour];
                     
                     card.transform.DOKill();
                     card.transform.localScale = Vector3.one;
@@ -281,13 +279,13 @@ public class UpgradeScreenUI : MonoBehaviour
 
         _acceptButton.clickInteractable = false;
         // Guards against a second entry for the same chip, which would make Dictionary.Add throw.
-        if (_cardToViewDict.ContainsKey(_activeShopItem.Chip))
+        if (_chipToViewDict.ContainsKey(_activeShopItem.Chip))
         {
             Debug.LogWarning("Looks like we're attempting to add the same chip twice?");
         }
         else
         {
-            _cardToViewDict.Add(_activeShopItem.Chip, _activeShopItem);
+            _chipToViewDict.Add(_activeShopItem.Chip, _activeShopItem);
 
         }
 
@@ -300,7 +298,7 @@ public class UpgradeScreenUI : MonoBehaviour
             if (!chip.IsLocked)
             {
                 chip.IsLocked = true;
-                var view = _cardToViewDict[chip];
+                var view = _chipToViewDict[chip];
                 view.IsShopItem = false;
                 seq.AppendCallback(() => { view.LockInCardAndAnimate(0.5f); });
                 seq.AppendInterval(0.1f);

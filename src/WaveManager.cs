@@ -56,7 +56,7 @@ public class WaveManager : MonoBehaviour
         
         _isActive = true;
 
-        GetSpawnWave();
+        LoadCurrentWave();
         
         _nextZakoTime = 0f;
         
@@ -121,17 +121,16 @@ public class WaveManager : MonoBehaviour
                     {
                         foreach (var template in spawnEvent.SpawnMajorEnemy)
                         {
-                            var spawnPosition = GetSpawnPosition();
-                            SpawnEnemy(template, spawnPosition, false);
+                            SpawnEnemy(template, GetSpawnPosition(), false);
                         }
                     }
                 }
                 
                 if (spawnEvent.SpawnGameObjectAtPlayer != null)
                 {
-                    foreach (var gameObject in spawnEvent.SpawnGameObjectAtPlayer)
+                    foreach (var prefab in spawnEvent.SpawnGameObjectAtPlayer)
                     {
-                        Instantiate(gameObject, LevelManager.Current.PlayerPositionX, Quaternion.identity);
+                        Instantiate(prefab, LevelManager.Current.PlayerPositionX, Quaternion.identity);
                     }
                 }
             }
@@ -148,7 +147,7 @@ public class WaveManager : MonoBehaviour
         if (_nextWaveTime < 0f)
         {
             _waveIndex++;
-            GetSpawnWave();
+            LoadCurrentWave();
         }
         
         if (_nextZakoTime <= 0f)
@@ -187,7 +186,7 @@ public class WaveManager : MonoBehaviour
         }
     }
 
-    private void GetSpawnWave()
+    private void LoadCurrentWave()
     {
         _zakoWave = _stageTemplate.GetZakoStage(_waveIndex);
         // A wave Duration of zero or less falls back to the stage default.

@@ -12,7 +12,7 @@ namespace Selrelia.ObjectPooling {
 		/// <summary>
 		/// One pool per prefab reference. Being static, it outlives the manager unless cleared.
 		/// </summary>
-		static Dictionary<Component, ObjectPool> s_dictionary = new Dictionary<Component, ObjectPool>();
+		static Dictionary<Component, ObjectPool> s_pools = new Dictionary<Component, ObjectPool>();
 		static Transform s_parentTransform;
 
 		[SerializeField] ObjectPoolPrewarm[] _prewarm = null;
@@ -32,20 +32,20 @@ namespace Selrelia.ObjectPooling {
 		/// Count takes effect only on the first call for a prefab. Later calls add nothing.
 		/// </summary>
 		public static void Prewarm(Component prefab, int count) {
-			CreateObjectPollIfNeeded(prefab, count);
+			CreateObjectPoolIfNeeded(prefab, count);
 		}
 
 		public static ObjectPool GetPool(Component prefab) {
 			// A pool made here starts empty and fills one copy per Get.
-			CreateObjectPollIfNeeded(prefab, 0);
-			return s_dictionary[prefab];
+			CreateObjectPoolIfNeeded(prefab, 0);
+			return s_pools[prefab];
 		}
 
-		private static void CreateObjectPollIfNeeded(Component prefab, int prewarm) {
-			if (s_dictionary.ContainsKey(prefab) == false) {
+		private static void CreateObjectPoolIfNeeded(Component prefab, int prewarm) {
+			if (s_pools.ContainsKey(prefab) == false) {
 				var containerGO = new GameObject(prefab.name);
 				containerGO.transform.parent = s_parentTransform;
-				s_dictionary.Add(prefab, new ObjectPool(prefab, containerGO.transform, prewarm));
+				s_pools.Add(prefab, new ObjectPool(prefab, containerGO.transform, prewarm));
 			}
 		}
 
@@ -54,14 +54,14 @@ namespace Selrelia.ObjectPooling {
 			if (Debug.isDebugBuild) {
 				string state = "OnDestroy Object Pool Manager State:";
 				state += "\n";
-				foreach (var entry in s_dictionary) {
+				foreach (var entry in s_pools) {
 					state += entry.Value.ToString();
 					state += "\n";
 				}
 				Debug.Log(state);
 			}
 			// Cleared so a later manager starts with fresh pools.
-			s_dictionary.Clear();
+			s_pools.Clear();
 		}
 	}
 }
